@@ -1134,8 +1134,8 @@ namespace NumPlace
 
 		/// <summary>
 		/// Draws the grid at po onto gr. Cell contents are drawn only when po is not PointF.Empty,
-		/// while grid lines are always drawn. gr is disposed at the end, so the caller must not
-		/// reuse it.
+		/// while grid lines are always drawn. gr stays with the caller, which disposes it when it
+		/// owns it (a print page's Graphics belongs to the print controller).
 		/// </summary>
 		public void DrawCanvas1(Graphics gr, PointF po)
 		{
@@ -1213,8 +1213,6 @@ namespace NumPlace
 			// The outer border is offset by 1 to line up with the +1 shift used for the inner
 			// lines.
 			gr.DrawRectangle(new Pen(SystemColors.WindowText, 2), new Rectangle((int)po.X + 1, (int)po.Y + 1, (int)cellSize * gridDimension, (int)cellSize * gridDimension));
-
-			gr.Dispose();
 		}
 	}
 }

@@ -1204,6 +1204,12 @@ namespace NumPlace
 		{
 			// カンバスに出力
 			PointF offset = new PointF(leftMargin, topMargin);
+			// Mono の印刷 (プレビュー以外) では文字の位置がポイント単位になるので、線もポイント単位にして 1/100 インチに縮める
+			if (!((PrintDocument)sender).PrintController.IsPreview)
+			{
+				e.Graphics.PageUnit = GraphicsUnit.Point;
+				e.Graphics.ScaleTransform(0.72f, 0.72f);
+			}
 			DrawCanvas1(e.Graphics, offset);
 			printPage++;
 			printPage = 0;

@@ -139,5 +139,16 @@ namespace NumPlace
             this.ResumeLayout(false);
             this.PerformLayout();
         }
+
+        // 矢印キーはフォーカス移動に使わず、選択マスの移動 (textBox_KeyDown) に渡す
+        protected override bool ProcessCmdKey(ref System.Windows.Forms.Message msg, System.Windows.Forms.Keys keyData)
+        {
+            if (keyData == System.Windows.Forms.Keys.Right || keyData == System.Windows.Forms.Keys.Left || keyData == System.Windows.Forms.Keys.Up || keyData == System.Windows.Forms.Keys.Down)
+            {
+                this.OnKeyDown(new System.Windows.Forms.KeyEventArgs(keyData));
+                return true;
+            }
+            return base.ProcessCmdKey(ref msg, keyData);
+        }
     }
 }

@@ -394,6 +394,7 @@ namespace NumPlace
             gr = Graphics.FromImage(B);
 
             DrawCanvas1(gr, PointF.Empty);
+            gr.Dispose();
 
             canvas.Image = B;
 
