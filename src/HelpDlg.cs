@@ -10,7 +10,7 @@ namespace NumPlace
         {
             Text = "ヘルプ";
             ClientSize = new Size(460, 420);
-            StartPosition = FormStartPosition.CenterParent;
+            StartPosition = FormStartPosition.CenterScreen;
 
             TextBox helpText = new TextBox();
             helpText.Multiline = true;
