@@ -19,33 +19,10 @@ namespace NumPlace
             StartPosition = FormStartPosition.CenterParent;
             ClientSize = new Size(300, 230);
 
-            GroupBox levelGroup = new GroupBox();
-            levelGroup.Text = "パズルの型";
-            levelGroup.SetBounds(10, 10, 135, 120);
             levelButton = new RadioButton[3];
-            string[] levels = { "数値型", "方陣型", "暗号型" };
-            for (int i = 0; i < levelButton.Length; i++)
-            {
-                levelButton[i] = new RadioButton();
-                levelButton[i].Text = levels[i];
-                levelButton[i].SetBounds(10, 25 + i * 30, 115, 24);
-                levelGroup.Controls.Add(levelButton[i]);
-            }
-            levelButton[Form1.pLevel].Checked = true;
-
-            GroupBox modeGroup = new GroupBox();
-            modeGroup.Text = "出題方法";
-            modeGroup.SetBounds(155, 10, 135, 120);
+            GroupBox levelGroup = NewGroup("パズルの型", 10, new string[] { "数値型", "方陣型", "暗号型" }, levelButton, Form1.pLevel);
             modeButton = new RadioButton[3];
-            string[] modes = { "ランダムパターン", "登録パターン", "サンプルパズル" };
-            for (int i = 0; i < modeButton.Length; i++)
-            {
-                modeButton[i] = new RadioButton();
-                modeButton[i].Text = modes[i];
-                modeButton[i].SetBounds(10, 25 + i * 30, 115, 24);
-                modeGroup.Controls.Add(modeButton[i]);
-            }
-            modeButton[Form1.autoMode].Checked = true;
+            GroupBox modeGroup = NewGroup("出題方法", 155, new string[] { "ランダムパターン", "登録パターン", "サンプルパズル" }, modeButton, Form1.autoMode);
             // 描いたパターンから出題するときは出題方法を選べない
             modeGroup.Enabled = Form1.placeMode != 3;
 
@@ -63,6 +40,22 @@ namespace NumPlace
             Controls.AddRange(new Control[] { levelGroup, modeGroup, okButton, cancelButton });
             AcceptButton = okButton;
             CancelButton = cancelButton;
+        }
+
+        private static GroupBox NewGroup(string text, int left, string[] items, RadioButton[] buttons, int selected)
+        {
+            GroupBox group = new GroupBox();
+            group.Text = text;
+            group.SetBounds(left, 10, 135, 120);
+            for (int i = 0; i < buttons.Length; i++)
+            {
+                buttons[i] = new RadioButton();
+                buttons[i].Text = items[i];
+                buttons[i].SetBounds(10, 25 + i * 30, 115, 24);
+                group.Controls.Add(buttons[i]);
+            }
+            buttons[selected].Checked = true;
+            return group;
         }
 
         private void okButton_Click(object sender, EventArgs e)
