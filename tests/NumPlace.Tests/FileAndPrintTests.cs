@@ -264,10 +264,21 @@ namespace NumPlace.Tests
                 }
                 Assert.NotNull(pdf);
                 Thread.Sleep(1000);
-                Process text = Process.Start(new ProcessStartInfo("pdftotext", "\"" + pdf + "\" -") { UseShellExecute = false, RedirectStandardOutput = true });
-                string digits = new string(text.StandardOutput.ReadToEnd().Where(char.IsDigit).ToArray());
+                // 各数字の位置 (ポイント) から、盤面のどのマスに印刷されたかを求める
+                Process text = Process.Start(new ProcessStartInfo("pdftotext", "-bbox \"" + pdf + "\" -") { UseShellExecute = false, RedirectStandardOutput = true });
+                string words = text.StandardOutput.ReadToEnd();
                 text.WaitForExit();
-                Assert.Equal(Puzzle.Count(char.IsDigit), digits.Length);
+                double cell = (Form1.textBox[1].Left - Form1.textBox[0].Left) * 0.72, left = Field<int>(form, "leftMargin") * 0.72, top = Field<int>(form, "topMargin") * 0.72;
+                char[] printed = new string('.', 81).ToCharArray();
+                foreach (System.Text.RegularExpressions.Match w in System.Text.RegularExpressions.Regex.Matches(words, "xMin=\"([0-9.]+)\" yMin=\"([0-9.]+)\" xMax=\"([0-9.]+)\" yMax=\"([0-9.]+)\">([1-9])<"))
+                {
+                    System.Func<int, double> at = g => double.Parse(w.Groups[g].Value, System.Globalization.CultureInfo.InvariantCulture);
+                    int col = (int)(((at(1) + at(3)) / 2 - left) / cell), row = (int)(((at(2) + at(4)) / 2 - top) / cell);
+                    Assert.InRange(col, 0, 8);
+                    Assert.InRange(row, 0, 8);
+                    printed[col + row * 9] = w.Groups[5].Value[0];
+                }
+                Assert.Equal(Puzzle, new string(printed));
             });
         }
     }

@@ -111,7 +111,9 @@ namespace NumPlace.Tests
                     Click(i);
                     Key(form, Keys.D0 + (Solution[i] - '0'));
                 }
-                Assert.Matches(@"^所要時間: \d\d:\d\d:0[2-9]$", Status(form, 2));
+                System.Text.RegularExpressions.Match taken = System.Text.RegularExpressions.Regex.Match(Status(form, 2), @"^所要時間: 00:(\d\d):(\d\d)$");
+                Assert.True(taken.Success, Status(form, 2));
+                Assert.InRange(int.Parse(taken.Groups[1].Value) * 60 + int.Parse(taken.Groups[2].Value), 2, 120);
             });
         }
 
