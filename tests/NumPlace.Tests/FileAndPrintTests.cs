@@ -17,8 +17,7 @@ namespace NumPlace.Tests
     {
         static string NewFile()
         {
-            string file = Path.Combine(Path.GetTempPath(), "numplace-" + Guid.NewGuid().ToString("N") + ".dat");
-            return file;
+            return Path.Combine(Path.GetTempPath(), "numplace-" + Guid.NewGuid().ToString("N") + ".dat");
         }
 
         // ファイルダイアログにファイル名を入れて開く/保存する (新しいファイルの作成確認には OK)
@@ -37,10 +36,15 @@ namespace NumPlace.Tests
             Field<Button>(dialog, "openSaveButton").PerformClick();
         }
 
-        static void Save(Form1 form, string file)
+        // Puzzle を出題し、3 マス目に 4 を入れて新しいファイルに保存する
+        static string SavedPuzzle(Form1 form)
         {
+            string file = NewFile();
+            EnterPuzzle(form);
+            Click(2); Key(form, Keys.D4);
             ChooseFile(form, file);
             Click(Tool(form, "保存"));
+            return file;
         }
 
         // 読込：保存の確認には「いいえ」、読込後のメッセージがあればその文面を返す
@@ -77,10 +81,7 @@ namespace NumPlace.Tests
         {
             Run(form =>
             {
-                string file = NewFile();
-                EnterPuzzle(form);
-                Click(2); Key(form, Keys.D4);
-                Save(form, file);
+                string file = SavedPuzzle(form);
                 Assert.True(File.Exists(file));
                 Assert.False(Tool(form, "保存").Enabled);
 
@@ -102,10 +103,7 @@ namespace NumPlace.Tests
         {
             Run(form =>
             {
-                string file = NewFile();
-                EnterPuzzle(form);
-                Click(2); Key(form, Keys.D4);
-                Save(form, file);
+                string file = SavedPuzzle(form);
                 Click(Tool(form, "元に戻す"));
                 Rewrite(file, text => "#Other Data#" + text.Substring(text.IndexOf('\n')));
                 Assert.Equal("データを読み込めません。", Load(form, file, true));
@@ -127,10 +125,7 @@ namespace NumPlace.Tests
         {
             Run(form =>
             {
-                string file = NewFile();
-                EnterPuzzle(form);
-                Click(2); Key(form, Keys.D4);
-                Save(form, file);
+                string file = SavedPuzzle(form);
                 // 3 マス目を 1 行目の 5 と重なるヒントにする
                 Rewrite(file, text => string.Join("\n", text.Split('\n').Select(l =>
                 {

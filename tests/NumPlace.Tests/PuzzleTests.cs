@@ -129,12 +129,7 @@ namespace NumPlace.Tests
             Run(form =>
             {
                 EnterPuzzle(form);
-                for (int i = 0; i < 81; i++)
-                {
-                    if (Puzzle[i] != '.') continue;
-                    Click(i);
-                    Key(form, Keys.D0 + (Solution[i] - '0'));
-                }
+                FillSolution(form);
                 Assert.Equal("正解!!", Message(form, () => { Click(Button(form, "解答検証")); WaitIdle(form); }));
                 Click(Button(form, "検証解除"));
                 Assert.Equal(Puzzle, Board());
@@ -161,16 +156,21 @@ namespace NumPlace.Tests
             });
         }
 
+        static void Automatic(Form1 form, int band, int level, int mode)
+        {
+            Combo(form).SelectedIndex = band;
+            Pump();
+            Settings(form, level, mode);
+            Click(Button(form, "自動出題"));
+            WaitIdle(form, 240);
+        }
+
         [Fact]
         public void AutomaticSamplePuzzleIsInChosenBand()
         {
             Run(form =>
             {
-                Combo(form).SelectedIndex = 1;
-                Pump();
-                Settings(form, 1, 2);
-                Click(Button(form, "自動出題"));
-                WaitIdle(form);
+                Automatic(form, 1, 1, 2);
                 Assert.InRange(Clues(), 23, 25);
                 Assert.Equal("空白マス数：" + (81 - Clues()), Status(form, 1));
                 for (int i = 0; i < 81; i++)
@@ -188,11 +188,7 @@ namespace NumPlace.Tests
         {
             Run(form =>
             {
-                Combo(form).SelectedIndex = 0;
-                Pump();
-                Settings(form, 0, 0);
-                Click(Button(form, "自動出題"));
-                WaitIdle(form, 240);
+                Automatic(form, 0, 0, 0);
                 Assert.InRange(Clues(), 26, 33);
                 Assert.Equal("空白マス数：" + (81 - Clues()), Status(form, 1));
                 AssertValid(Board());

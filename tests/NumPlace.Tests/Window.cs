@@ -154,6 +154,17 @@ namespace NumPlace.Tests
             WaitIdle(form);
         }
 
+        // 空白のマスに正解を入力する
+        public static void FillSolution(Form1 form)
+        {
+            for (int i = 0; i < 81; i++)
+            {
+                if (Puzzle[i] != '.') continue;
+                Click(i);
+                Key(form, Keys.D0 + (Solution[i] - '0'));
+            }
+        }
+
         // 出題設定ダイアログでパズルの型と出題方法を選んで OK を押す (保存の確認には「いいえ」)
         public static void Settings(Form1 form, int level, int mode)
         {

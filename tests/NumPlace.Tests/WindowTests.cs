@@ -105,12 +105,7 @@ namespace NumPlace.Tests
                 Thread.Sleep(2200);
                 Pump();
                 Assert.NotEqual(string.Empty, Status(form, 2));
-                for (int i = 0; i < 81; i++)
-                {
-                    if (Puzzle[i] != '.') continue;
-                    Click(i);
-                    Key(form, Keys.D0 + (Solution[i] - '0'));
-                }
+                FillSolution(form);
                 System.Text.RegularExpressions.Match taken = System.Text.RegularExpressions.Regex.Match(Status(form, 2), @"^所要時間: 00:(\d\d):(\d\d)$");
                 Assert.True(taken.Success, Status(form, 2));
                 Assert.InRange(int.Parse(taken.Groups[1].Value) * 60 + int.Parse(taken.Groups[2].Value), 2, 120);
