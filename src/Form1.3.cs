@@ -315,11 +315,9 @@ namespace NumPlace
                                     colorIndex[currentIndex] = colorMode;
                                     currentData = new string[gridDimension, gridDimension];
                                     Array.Copy(tempCurrentData, currentData, gridDimension * gridDimension);
-                                    // This loop removes cvData entries using the incoming col and
-                                    // row, not the cell that is about to be filled.
                                     for (int i = cvData.Count - 1; i >= 0; i--)
                                     {
-                                        if (col == cvData[i][0] && row == cvData[i][1])
+                                        if (unspecCell[0][0] == cvData[i][0] && unspecCell[0][1] == cvData[i][1])
                                         {
                                             cvData.RemoveAt(i);
                                         }
@@ -1070,12 +1068,10 @@ namespace NumPlace
                             flag2 = true;
                             index++;
                         }
-                        // Here each completion is stored, and continue skips the reset at the end
-                        // of the loop. The next trial therefore starts from a grid that still
-                        // holds this value until it is overwritten.
+                        // Here each completion is stored. The reset at the end of the loop then
+                        // gives the next trial the grid as it was before this one.
                         this.tempData = new string[gridDimension, gridDimension];
                         Array.Copy((string[,])currentData.Clone(), this.tempData, gridDimension * gridDimension);
-                        continue;
                     }
                     else
                     {

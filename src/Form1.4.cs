@@ -428,7 +428,7 @@ namespace NumPlace
             for (int i = 0; i < cvData.Count; i++)
                 if (cvData[i][3] != 0)
                     tempList.Add(new int[] { cvData[i][0], cvData[i][1], cvData[i][3], 0, cvData[i][5], cvData[i][4] });
-            if (tempList.Count > 0)
+            if (cvData.Count > 0)
             {
                 cvData.Clear();
                 for (int i = 0; i < tempList.Count; i++)
@@ -744,6 +744,13 @@ namespace NumPlace
                                                 if (saved1 || saved0)
                                                     break;
                                             }
+                                            else
+                                            {
+                                                // The clashing cells blanked so far go back as they were.
+                                                for (int j = 0; j < ptList.Count; j++)
+                                                    isReadOnly[ptList[j].X + ptList[j].Y * gridDimension] = true;
+                                                Array.Copy((string[,])tmpltData.Clone(), currentData, gridDimension * gridDimension);
+                                            }
                                         }
                                     }
                                     if (saved1 || saved0)
@@ -797,8 +804,14 @@ namespace NumPlace
                                 retryLoop = true;   // 数値の埋め方が異なる場合はやり直す
                         }
                     }
-                    catch (Exception)
-                    { }
+                    catch (Exception ex) when (!(ex is ThreadAbortException))
+                    {
+                        // The search cannot go on: it ends as a stop does, and the error is shown.
+                        quitProcess = true;
+                        BeginInvoke(new Func<bool, bool>(QuitProcess), false);
+                        BeginInvoke(showMsgBoxDelegate, ex.Message);
+                        return;
+                    }
                 } while (!solved);
                 ptList.Clear();
                 lnPopList.Clear();

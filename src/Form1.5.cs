@@ -787,6 +787,7 @@ namespace NumPlace {
                     // still-empty editable cell clears flag.
                     currentData.Initialize();
                     Array.Copy((string[,])solutionData.Clone(), currentData, gridDimension * gridDimension);
+                    flag = true;
 
                     for (int i = 0; i < gridDimension; i++) {
 

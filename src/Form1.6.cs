@@ -456,9 +456,9 @@ namespace NumPlace
                 exceptBlockAreaValueExist = new List<Point>();
                 for (int j = 0; j < this.gridDimension; j++)
                 {
-                    // Unlike the column phase, there is no else here. Every open cell in the row,
-                    // in or out of the block, is also added to onlyValueExistInThisRow, so cells
-                    // inside the block can be in both lists.
+                    // As in the column phase, columns inside the block and filled cells go into
+                    // exceptBlockAreaValueExist, and open cells outside the block into
+                    // onlyValueExistInThisRow.
                     if (j >= blockOffset_Y && j < blockOffset_Y + this.blockLength || !this.currentData[j, p_row].Equals(string.Empty))
                     {
                         if (!this.GetUsedValues(j, p_row).Contains(findValue))
@@ -466,7 +466,7 @@ namespace NumPlace
                             exceptBlockAreaValueExist.Add(new Point(j, p_row));
                         }
                     }
-                    if (!this.GetUsedValues(j, p_row).Contains(findValue))
+                    else if (!this.GetUsedValues(j, p_row).Contains(findValue))
                     {
                         onlyValueExistInThisRow.Add(new Point(j, p_row));
                     }

@@ -51,6 +51,7 @@ namespace NumPlace
 			{
 				flag = false;
 				sTemp = list0[ii];
+				list1.Clear(); list2.Clear(); list3.Clear();
 				for (int fRow = startRow; fRow < (startRow + blockLength); ++fRow)
 				{
 					for (int fCol = startCol; fCol < (startCol + blockLength); ++fCol)
@@ -411,15 +412,18 @@ namespace NumPlace
 				{
 					if (fCol < startCol || fCol >= (startCol + blockLength))
 					{
-						// In the row pass, only filled cells outside the block go into list3.
-						// list2 takes every row position where the candidate is free, including
-						// the target cell itself.
+						// As in the column pass, empty cells outside the block go into list2,
+						// filled cells outside it into list3.
 						if (!currentData[fCol, row].Equals(string.Empty))
 						{
 							if (!(GetUsedValues(fCol, row)).Contains(sTemp))
 							{
 								list3.Add(new Point(fCol, row));
 							}
+						}
+						else if (!(GetUsedValues(fCol, row)).Contains(sTemp))
+						{
+							list2.Add(new Point(fCol, row));
 						}
 					}
 					else
@@ -428,10 +432,6 @@ namespace NumPlace
 						{
 							list3.Add(new Point(fCol, row));
 						}
-					}
-					if (!(GetUsedValues(fCol, row)).Contains(sTemp))
-					{
-						list2.Add(new Point(fCol, row));
 					}
 				}
 				if ((list2.Count + list3.Count) == 0)

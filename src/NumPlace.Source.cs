@@ -40,10 +40,12 @@ namespace NumPlace
             for (int checkId = 0; checkId < valueToUse.Count; checkId++) // 리스트에 존재하는 값 확인
             {
                 detectedValue = valueToUse[checkId];
+                columnBlockList.Clear();
                 // 현재 셀의 블럭이 아닌 다른 행(블록과 블록을 분리하는 행)을 순회하며
                 // 검사 값과 겹치는 열 리스트를 확인한다.
                 for (int i = 0; i < blockLength; i++)
                 {
+                    columnList[i] = new List<int>();
                     // Scans the full length of each column of the cell's block. Rows inside the
                     // block are skipped, so only positions in other blocks are gathered.
                     for (int k = 0; k < gridDimension; k++)
@@ -108,9 +110,8 @@ namespace NumPlace
                                 }
                             }
                         }
-                        // The continue goes straight to the next candidate. The row test below and
-                        // the clearing of columnBlockList are skipped, so the old entries carry
-                        // over.
+                        // The continue goes straight to the next candidate, skipping the row test
+                        // below.
                         if (employment)
                             continue;
                     }
@@ -127,8 +128,7 @@ namespace NumPlace
                 // 리스트 내 하나의 검사 값을 이용하여 연계 확인을 진행.
                 for (int i = 0; i < blockLength; i++)
                 {
-                    // Each inner list is replaced for the row test. The column lists are only
-                    // cleared after the loop, so column positions pile up across candidates.
+                    // Each inner list is replaced for the row test, as it is for the column test.
                     columnList[i] = new List<int>();
                     for (int k = 0; k < gridDimension; k++)
                     {
@@ -362,11 +362,12 @@ namespace NumPlace
                             }
                         }
                     }
-                    // The column version of the row chain above. It runs after the row chain, so
-                    // vertical may already hold up to three points, and the Count == 3 test below
-                    // then fails.
+                    // The column version of the row chain above. It starts again from the block
+                    // partner alone, dropping the points the row chain found.
                     if (vertical[0].X != col)
                     {
+                        vertical.RemoveRange(1, vertical.Count - 1);
+                        valueToUseList.RemoveRange(1, valueToUseList.Count - 1);
                         for (int rstep = 0; rstep < gridDimension; rstep++)
                         {
                             if (rstep < regionRow || rstep >= regionRow + blockLength)
@@ -476,11 +477,12 @@ namespace NumPlace
                 }
 
                 condition = true;
-                // One list is shared by every index and is not cleared inside the loop. The == 1
-                // test only works while the gathered total stays at one.
+                // One list is shared by every index and is cleared for each, so the == 1 test
+                // counts the cells of one block.
                 List<Point> horizonChecker = new List<Point>();
                 for (int index = 0; index < horizon.Count; index++)
                 {
+                    horizonChecker.Clear();
                     int regionY = blockLength * (horizon[index].Y / blockLength);
                     int regionX = blockLength * (horizon[index].X / blockLength);
                     for (int r = regionY; r < regionY + blockLength; r++)
@@ -519,11 +521,11 @@ namespace NumPlace
                 // A match here ends the candidate loop as well.
                 if (!condition) { break; }
 
-                // Cleared once before the mirror scan. The same build-up across indexes applies.
-                horizonChecker.Clear();
+                // Cleared for each index of the mirror scan in the same way.
                 condition = true;
                 for (int index = 0; index < dependency.Count; index++)
                 {
+                    horizonChecker.Clear();
                     int regionY = blockLength * (dependency[index].Y / blockLength);
                     int regionX = blockLength * (dependency[index].X / blockLength);
                     for (int r = regionY; r < regionY + blockLength; r++)
@@ -706,11 +708,13 @@ namespace NumPlace
                         {
                             for (int index = 0; index < found.Count; index++)
                             {
-                                // Counts how many times each candidate appears in the found cells.
-                                // A value shared by two found cells adds two, so the count can
-                                // pass the list size and fail the equality test.
+                                // Counts the candidates that appear in any found cell. A value
+                                // shared by two found cells still counts once.
                                 if (recentData[found[index]].Contains(recentData[i][k]))
+                                {
                                     tempFlag++;
+                                    break;
+                                }
                             }
                         }
                         if (tempFlag == recentData[i].Count
@@ -786,7 +790,10 @@ namespace NumPlace
                             for (int index = 0; index < found.Count; index++)
                             {
                                 if (recentData[found[index]].Contains(recentData[i][k]))
+                                {
                                     tempFlag++;
+                                    break;
+                                }
                             }
                         }
                         if (tempFlag == recentData[i].Count

@@ -100,26 +100,45 @@ namespace NumPlace.Tests
             });
         }
 
+        static void AssertHints(Form1 form, Dictionary<int, string> expected)
+        {
+            foreach (var cell in expected)
+            {
+                Click(cell.Key);
+                Click(Tool(form, "ヒント"));
+                Assert.Equal(cell.Value, Status(form, 1));
+            }
+        }
+
         // 基本の消去法で決まらないマスを、それぞれの原理が正解に決める
         [Fact]
         public void HintNamesTheRuleThatDecidesTheCell()
         {
             Run(form =>
             {
+                EnterPuzzle(form, "1527....33476..1..6893..5...68.....1..3..64..5.4.....243...728682..63...976482315");
+                AssertHints(form, new Dictionary<int, string>
+                {
+                    { 6, "(ヒント)1行7列の候補：6, 8, 9 (最適候補) 8 ← N国同盟原理" },
+                    { 17, "(ヒント)2行9列の候補：8, 9 (最適候補) 9 ← 四辺形原理" },
+                    { 16, "(ヒント)2行8列の候補：2, 9 (最適候補) 2 ← N択・リレー原理" },
+                    { 23, "(ヒント)3行6列の候補：1, 4 (最適候補) 1 ← 2行・2列原理" },
+                });
+            });
+        }
+
+        // 前の候補や行の探索で残ったマスから連鎖を作らないので、原理で決まらないマスには原理を示さない
+        [Fact]
+        public void HintNamesNoRuleFromAnEarlierSearch()
+        {
+            Run(form =>
+            {
                 EnterPuzzle(form, "..5...1.8.4.3.1.5.9...6.7.4.2.8.6...6.9...8.5...4.7.6.5.6.7...3.8.9.4.1.4.3...9..");
-                var expected = new Dictionary<int, string>
+                AssertHints(form, new Dictionary<int, string>
                 {
-                    { 19, "(ヒント)3行2列の候補：1, 3 (最適候補) 3 ← N国同盟原理" },
-                    { 33, "(ヒント)4行7列の候補：3, 4 (最適候補) 3 ← 四辺形原理" },
-                    { 25, "(ヒント)3行8列の候補：2, 3 (最適候補) 2 ← N択・リレー原理" },
-                    { 47, "(ヒント)6行3列の候補：1, 8 (最適候補) 8 ← 2行・2列原理" },
-                };
-                foreach (var cell in expected)
-                {
-                    Click(cell.Key);
-                    Click(Tool(form, "ヒント"));
-                    Assert.Equal(cell.Value, Status(form, 1));
-                }
+                    { 33, "(ヒント)4行7列の候補：3, 4" },
+                    { 25, "(ヒント)3行8列の候補：2, 3" },
+                });
             });
         }
 
