@@ -111,9 +111,8 @@ namespace NumPlace
             else if (e.KeyCode == Keys.Delete || e.KeyCode == Keys.Back)
             {
                 e.Handled = true;
-                // The colour index is reset before the value is cleared, so an emptied cell takes
-                // the current colour mode.
-                colorIndex[currentIndex] = colorMode;
+                // SetCellValue keeps the old colour index in orgColor before the emptied cell
+                // takes the current colour mode.
                 SetCellValue(0);
             }
         }
@@ -173,6 +172,7 @@ namespace NumPlace
             placeMode = 0;
             colorMode = 0;
             autoMode = placeMode = placeMode0 = 0;
+            messageDlg.Dispose();
             messageDlg = new MessageDlg(this);
             AddOwnedForm(messageDlg);
             // The board is reset only after the dialog returns OK, so cancelling leaves the
@@ -338,10 +338,12 @@ namespace NumPlace
                             {
                                 tempData[i2, i1] = currentData[i2, i1] = solutionData[i2, i1] = string.Empty;
                             }
+                            isReadOnly[index] = false;
                         }
                     }
                     lstPoint.Clear();
                     emptyCell = 0;
+                    button[1].Text = "出題完了(&M)";
                     UnLockButton();
                     SetStatusLabel(1, "重複したヒント数字があります。");
                     SelectTextBox(currentIndex, false);

@@ -505,6 +505,7 @@ namespace NumPlace
                     pLevel = 0;
             }
 
+            messageDlg.Dispose();
             messageDlg = new MessageDlg(this);
             AddOwnedForm(messageDlg);
             if (messageDlg.ShowDialog() != DialogResult.OK)

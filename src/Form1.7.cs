@@ -1155,13 +1155,15 @@ namespace NumPlace
 						// leaves the surface's own background elsewhere.
 						if (!textBox[ii].BackColor.Equals(orgBackColor))
 						{
-							gr.FillRectangle(new SolidBrush(textBox[ii].BackColor), (int)po.X + c * (int)cellSize, (int)po.Y + r * (int)cellSize, (int)(cellSize), (int)(cellSize));
+							using (SolidBrush brush = new SolidBrush(textBox[ii].BackColor))
+								gr.FillRectangle(brush, (int)po.X + c * (int)cellSize, (int)po.Y + r * (int)cellSize, (int)(cellSize), (int)(cellSize));
 						}
 						// Text is centred within the cell. The +1 and +3 offsets nudge the text
 						// position. cellSize is cast to int, so positions match the integer cell
 						// grid.
-						gr.DrawString(textBox[ii].Text, textBox[ii].Font, new SolidBrush(textBox[ii].ForeColor),
-							new PointF((float)po.X + c * (int)(cellSize) + ((int)(cellSize) - sizeText.Width) / 2 + 1, (float)po.Y + r * (int)(cellSize) + ((int)(cellSize) - sizeText.Height) / 2 + 3));
+						using (SolidBrush brush = new SolidBrush(textBox[ii].ForeColor))
+							gr.DrawString(textBox[ii].Text, textBox[ii].Font, brush,
+								new PointF((float)po.X + c * (int)(cellSize) + ((int)(cellSize) - sizeText.Width) / 2 + 1, (float)po.Y + r * (int)(cellSize) + ((int)(cellSize) - sizeText.Height) / 2 + 3));
 					}
 
 				}
@@ -1212,7 +1214,9 @@ namespace NumPlace
 			}
 			// The outer border is offset by 1 to line up with the +1 shift used for the inner
 			// lines.
-			gr.DrawRectangle(new Pen(SystemColors.WindowText, 2), new Rectangle((int)po.X + 1, (int)po.Y + 1, (int)cellSize * gridDimension, (int)cellSize * gridDimension));
+			using (Pen border = new Pen(SystemColors.WindowText, 2))
+				gr.DrawRectangle(border, new Rectangle((int)po.X + 1, (int)po.Y + 1, (int)cellSize * gridDimension, (int)cellSize * gridDimension));
+			myPen.Dispose();
 		}
 	}
 }

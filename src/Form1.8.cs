@@ -174,20 +174,13 @@ namespace NumPlace
 			}
 			if (messageDlg.Visible)
 			{
-				if (exit)
-				{
-					messageDlg.Dispose();
-				}
-				else
+				if (!exit)
 				{
 					messageDlg.Visible = false;
 				}
 			}
 			if (exit)
 			{
-				// On exit the timer is disposed before the save prompt, so it does not tick again
-				// even when the user cancels.
-				timer1.Dispose();
 				if (!saveData)
 				{
 					int rt = ConfirmSaveData();
@@ -205,6 +198,10 @@ namespace NumPlace
 						return false;
 					}
 				}
+				// The timer and the dialog are disposed only once the exit goes ahead, so a
+				// cancelled exit keeps them working.
+				timer1.Dispose();
+				messageDlg.Dispose();
 			}
 			else if (quitProcess)
 			{
@@ -740,50 +737,61 @@ namespace NumPlace
 			currentPath = Path.GetDirectoryName(file);
 			List<string> datafields = new List<string>();
 
-			// ファイルを読み込む
-			FileStream fstrm = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.Read);
-			byte[] binData = new byte[fstrm.Length];
-			int readed = fstrm.Read(binData, 0, binData.Length);
-
-			// 読み込み失敗したら終了
-			fstrm.Close();
-			// One Read call may return fewer bytes than asked; a short read counts as failure.
-			if (readed != binData.Length)
+			// A file that cannot be read, or that is not gzip data, is refused like a wrong header.
+			byte[] OriginalData;
+			try
 			{
-				SetStatusLabel((int)status.message, "読み込みに失敗しました。");
+				// ファイルを読み込む
+				FileStream fstrm = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.Read);
+				byte[] binData = new byte[fstrm.Length];
+				int readed = fstrm.Read(binData, 0, binData.Length);
+
+				// 読み込み失敗したら終了
+				fstrm.Close();
+				// One Read call may return fewer bytes than asked; a short read counts as failure.
+				if (readed != binData.Length)
+				{
+					SetStatusLabel((int)status.message, "読み込みに失敗しました。");
+					return;
+				}
+				TimerEnabled(false);
+				SetStatusLabel((int)status.message, string.Empty);
+				SetStatusLabel((int)status.time, string.Empty);
+
+				// 解凍する
+				List<int> itemList = new List<int>();
+				MemoryStream msDec = new MemoryStream(binData);
+				GZipStream gzipDec = new GZipStream(msDec, CompressionMode.Decompress);
+				int b = gzipDec.ReadByte();
+				// The first byte is read outside the loop, but a negative result still falls into the
+				// loop, whose next read also returns -1 and stops.
+				if (b >= 0)
+				{
+					itemList.Add(b);
+				}
+				while (true)
+				{
+					b = gzipDec.ReadByte();
+					if (b < 0)
+					{
+						break;
+					}
+					itemList.Add(b);
+				}
+				OriginalData = new byte[itemList.Count];
+				for (int i = 0; i < itemList.Count; i++)
+				{
+					OriginalData.SetValue((byte)itemList[i], i);
+				}
+				gzipDec.Close();
+				msDec.Close();
+			}
+			catch (Exception)
+			{
+				MessageBox.Show("データを読み込めません。", "エラー", MessageBoxButtons.OK,
+					MessageBoxIcon.Error);
 				return;
 			}
-			TimerEnabled(false);
-			SetStatusLabel((int)status.message, string.Empty);
-			SetStatusLabel((int)status.time, string.Empty);
-
-			// 解凍する
-			List<int> itemList = new List<int>();
-			MemoryStream msDec = new MemoryStream(binData);
-			GZipStream gzipDec = new GZipStream(msDec, CompressionMode.Decompress);
-			int b = gzipDec.ReadByte();
-			// The first byte is read outside the loop, but a negative result still falls into the
-			// loop, whose next read also returns -1 and stops.
-			if (b >= 0)
-			{
-				itemList.Add(b);
-			}
-			while (true)
-			{
-				b = gzipDec.ReadByte();
-				if (b < 0)
-				{
-					break;
-				}
-				itemList.Add(b);
-			}
-			byte[] OriginalData = new byte[itemList.Count];
-			for (int i = 0; i < itemList.Count; i++)
-			{
-				OriginalData.SetValue((byte)itemList[i], i);
-			}
-			gzipDec.Close();
-			msDec.Close();
 
 			//テキスト取得
 			string text = Encoding.GetEncoding("Shift_JIS").GetString(OriginalData);
@@ -1036,15 +1044,15 @@ namespace NumPlace
 			if (!file.Equals(string.Empty))
 			{
 				currentPath = Path.GetDirectoryName(file);
-				SaveData(file);
-				rt = true;
+				rt = SaveData(file);
 			}
 			sfdlg.Dispose();
 			return rt;
 		}
 
-		private void SaveData(string file)
+		private bool SaveData(string file)
 		{
+			bool rt = false;
 			try
 			{
 				FileStream fs = new FileStream(file, FileMode.Create);
@@ -1093,7 +1101,15 @@ namespace NumPlace
 				try
 				{
 					gzip.Write(orgData, 0, orgData.Length);
+					// Closing writes the compressed data out, so a full disk shows up here.
+					gzip.Close();
 					lastFile = file;
+					// The data counts as saved only once it is written.
+					rt = saveData = true;
+					if (toolStripButton[1].Enabled)
+					{
+						toolStripButton[1].Enabled = false; // Save
+					}
 				}
 				catch (Exception)
 				{
@@ -1104,18 +1120,14 @@ namespace NumPlace
 				{
 					gzip.Close();
 					fs.Close();
-					// Runs in finally, so the data counts as saved even when the gzip write
-					// throws.
-					saveData = true;
-					if (toolStripButton[1].Enabled)
-					{
-						toolStripButton[1].Enabled = false; // Save
-					}
 				}
 			}
 			catch (Exception)
 			{
+				MessageBox.Show("書き込みに失敗しました。", "エラー",
+					MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}
+			return rt;
 		}
 
 		private void OnSetPage()

@@ -505,7 +505,7 @@ namespace NumPlace
             ButtonEnable(true);
 
             // undoCount 0 means the first entry has just been undone, so nothing earlier remains.
-            if (undoCount == 0)
+            if (undoCount == 0 && !restored)
             {
                 toolStripButton[5].Enabled = false;
             }
@@ -931,8 +931,8 @@ namespace NumPlace
                     if (currentData[col, row].Equals(string.Empty) || !oldValue.Equals(newValue))
                     {
                         // When no undo/redo position is pending, the entry is appended and becomes
-                        // current.
-                        if (undoCount == 0 && redoCount == 0)
+                        // current. cvCount -1 means the first entry was undone, which is pending too.
+                        if (undoCount == 0 && redoCount == 0 && cvCount >= 0)
                         {
                             cvData.Add(new int[] { col, row, oldValue, newValue, orgColor, colorIndex[currentIndex] });
                             cvCount = cvData.Count - 1;
@@ -940,7 +940,7 @@ namespace NumPlace
 
                         // After an undo, the new entry is inserted at the undone slot. Later
                         // entries are kept, not thrown away.
-                        if (undoCount > 0)
+                        if (undoCount > 0 || cvCount < 0)
                         {
                             cvData.Insert(undoCount, new int[] { col, row, oldValue, newValue, orgColor, colorIndex[currentIndex] });
                             cvCount = undoCount;

@@ -108,6 +108,11 @@ namespace NumPlace.Tests
                 Rewrite(file, text => "#Other Data#" + text.Substring(text.IndexOf('\n')));
                 Assert.Equal("データを読み込めません。", Load(form, file, true));
                 Assert.Equal(Puzzle, Board());
+                string plain = NewFile();
+                File.WriteAllText(plain, "#KazuOki Data#\n");
+                Assert.Equal("データを読み込めません。", Load(form, plain, true));
+                Assert.Equal(Puzzle, Board());
+                File.Delete(plain);
 
                 Rewrite(file, text => text.Replace("#Other Data#", "#KazuOki Data#"));
                 Rewrite(file, text => string.Join("\n", text.Split('\n').Select(l => l.StartsWith("Dat2:") ? "Dat2:" + new string(',', 80) : l)));
@@ -117,6 +122,30 @@ namespace NumPlace.Tests
                 WaitIdle(form);
                 Assert.Equal(Solution, Board());
                 File.Delete(file);
+            });
+        }
+
+        // 書き込めないファイルへの保存は失敗を知らせ、保存済みにしない
+        [Fact]
+        public void FailedSaveIsReported()
+        {
+            Run(form =>
+            {
+                EnterPuzzle(form);
+                Click(2); Key(form, Keys.D4);
+                // /dev/full へのリンクに書くと、満杯のディスクと同じく書き込みに失敗する
+                string full = NewFile();
+                Process.Start("ln", "-s /dev/full \"" + full + "\"").WaitForExit();
+                string text = null;
+                ChooseFile(form, full, overwrite =>
+                {
+                    OnDialog(form, m => { text = Field<string>(m, "msgbox_text"); Pressed(m, DialogResult.OK); });
+                    Pressed(overwrite, DialogResult.OK);
+                });
+                Click(Tool(form, "保存"));
+                Assert.Equal("書き込みに失敗しました。", text);
+                Assert.True(Tool(form, "保存").Enabled);
+                File.Delete(full);
             });
         }
 

@@ -93,6 +93,13 @@ namespace NumPlace.Tests
                 Click(Tool(form, "やり直し"));
                 Assert.Equal(typed, Board());
                 Assert.False(Tool(form, "やり直し").Enabled);
+
+                // 最初の入力まで戻してから入れた値は、戻した位置に入る
+                for (int i = 0; i < 3; i++) Click(Tool(form, "元に戻す"));
+                Click(7); Key(form, Keys.D1);
+                Click(Tool(form, "元に戻す"));
+                Click(Tool(form, "元に戻す"));
+                Assert.Equal(Puzzle, Board());
             });
         }
 
@@ -135,6 +142,10 @@ namespace NumPlace.Tests
                 Click(2); Key(form, Keys.D4);
                 Assert.Equal("データを保存しますか？", Message(form, () => Click(Tool(form, "終了")), DialogResult.Cancel));
                 Assert.False(form.IsDisposed);
+                string time = Status(form, 2);
+                Thread.Sleep(1200);
+                Pump();
+                Assert.NotEqual(time, Status(form, 2));
                 Assert.Equal("データを保存しますか？", Message(form, () => Click(Tool(form, "終了")), DialogResult.No));
                 Assert.True(form.IsDisposed);
             });
