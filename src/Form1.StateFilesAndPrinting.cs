@@ -11,7 +11,7 @@ using System.Text;
 namespace NumPlace
 {
 	// 配置モード
-	enum ph
+	enum place
 	{
 		unknown = -1,
 		setnum = 0,
@@ -25,7 +25,7 @@ namespace NumPlace
 	}
 
 	// 盤面初期化の種類
-	enum res
+	enum reset
 	{
 		full = 0,
 		keepfixed = 2,
@@ -39,7 +39,7 @@ namespace NumPlace
 		readOnly = 1
 	}
 
-	enum cv
+	enum change
 	{
 		go = 0
 	}
@@ -79,7 +79,7 @@ namespace NumPlace
 		boundary
 	}
 
-	enum lv
+	enum level
 	{
 		setnum = 2
 	}
@@ -90,7 +90,7 @@ namespace NumPlace
 	}
 
 	// 印刷の種類
-	enum pt
+	enum output
 	{
 		prvw = 0,
 		print = 1
@@ -153,7 +153,7 @@ namespace NumPlace
 						orgBackColor : ptrnBackColor;
 				}
 			}
-			cvMode = (int)cv.go;
+			cvMode = (int)change.go;
 			saveData = true;
 			specMode = -1;
 			iteraCount = specIndex = 0;
@@ -209,28 +209,28 @@ namespace NumPlace
 				{
 					// During a stopped search, a running timer is halted unless the previous mode
 					// was a play mode.
-					if (placeMode0 != (int)ph.soluanw && placeMode0 !=
-						(int)ph.inspect && placeMode0 != (int)ph.ready)
+					if (placeMode0 != (int)place.soluanw && placeMode0 !=
+						(int)place.inspect && placeMode0 != (int)place.ready)
 					{
 						TimerEnabled(false);
 					}
 				}
 				else
 				{
-					if (placeMode0 == (int)ph.inspect || placeMode0 == (int)ph.ready)
+					if (placeMode0 == (int)place.inspect || placeMode0 == (int)place.ready)
 					{
 						TimerEnabled(true);
 					}
 				}
-				if (placeMode == (int)ph.setnum || placeMode == (int)ph.unspecnum
-					|| placeMode == (int)ph.pattern)
+				if (placeMode == (int)place.setnum || placeMode == (int)place.unspecnum
+					|| placeMode == (int)place.pattern)
 				{
-					if (placeMode == (int)ph.setnum)
+					if (placeMode == (int)place.setnum)
 					{
-						ResetNumberTable((int)res.full);
-						placeMode = (int)ph.unknown;
+						ResetNumberTable((int)reset.full);
+						placeMode = (int)place.unknown;
 					}
-					else if (placeMode == (int)ph.unspecnum)
+					else if (placeMode == (int)place.unspecnum)
 					{
 						// Fixed flags are rebuilt from the background colours, which are the last
 						// confirmed state.
@@ -245,13 +245,13 @@ namespace NumPlace
 								isReadOnly[j] = true;
 							}
 						}
-						ResetNumberTable((int)res.keepfixed);
-						placeMode = (int)ph.fixednum;
+						ResetNumberTable((int)reset.keepfixed);
+						placeMode = (int)place.fixednum;
 					}
-					else if (placeMode == (int)ph.pattern)
+					else if (placeMode == (int)place.pattern)
 					{
-						ResetNumberTable((int)res.retain);
-						placeMode = placeMode0 = (int)ph.ready;
+						ResetNumberTable((int)reset.retain);
+						placeMode = placeMode0 = (int)place.ready;
 					}
 				}
 				else
@@ -263,13 +263,13 @@ namespace NumPlace
 							currentData[k, j] = textBox[k + j * gridDimension].Text;
 						}
 					}
-					if (placeMode == (int)ph.options && iteraCount > 0)
+					if (placeMode == (int)place.options && iteraCount > 0)
 					{
 						specMode = -1;
 					}
-					if (placeMode0 == (int)ph.setnum || placeMode0 == (int)ph.soluanw)
+					if (placeMode0 == (int)place.setnum || placeMode0 == (int)place.soluanw)
 					{
-						placeMode = (int)ph.ready;
+						placeMode = (int)place.ready;
 					}
 					else
 					{
@@ -278,7 +278,7 @@ namespace NumPlace
 				}
 				this.Cursor = Cursors.Default;
 				solveAnyway = unspecMode = inspectMode = quitProcess = false;
-				cvMode = (int)cv.go;
+				cvMode = (int)change.go;
 				if (sw != null && sw.IsRunning)
 				{
 					sw.Stop();
@@ -304,10 +304,10 @@ namespace NumPlace
 			}
 			if (select)
 			{
-				if (placeMode == (int)ph.inspect || placeMode == (int)ph.pattern)
+				if (placeMode == (int)place.inspect || placeMode == (int)place.pattern)
 				{
 					textBox[index].BackColor = highlightColor;
-					if (placeMode == (int)ph.inspect && cvMode == (int)cv.go)
+					if (placeMode == (int)place.inspect && cvMode == (int)change.go)
 					{
 						SetStatusLabel((int)status.message, "");
 						if (!isReadOnly[index])
@@ -332,8 +332,8 @@ namespace NumPlace
 			}
 			else
 			{
-				if (placeMode == (int)ph.inspect || placeMode == (int)ph.ready ||
-					placeMode == (int)ph.pattern)
+				if (placeMode == (int)place.inspect || placeMode == (int)place.ready ||
+					placeMode == (int)place.pattern)
 				{
 					textBox[index].BackColor = orgBackColor;
 				}
@@ -466,8 +466,8 @@ namespace NumPlace
 				}
 
 				// タイマーを止める
-				if (placeMode == (int)ph.inspect || placeMode == (int)ph.options || placeMode
-					== (int)ph.soluanw)
+				if (placeMode == (int)place.inspect || placeMode == (int)place.options || placeMode
+					== (int)place.soluanw)
 				{
 					if (space == 0)
 					{
@@ -573,7 +573,7 @@ namespace NumPlace
 						toolStripButton[j].Enabled = true;
 					}
 				}
-				if (placeMode < (int)ph.setnum || saveData)
+				if (placeMode < (int)place.setnum || saveData)
 				{
 					toolStripButton[1].Enabled = false; // Save
 				}
@@ -599,8 +599,8 @@ namespace NumPlace
 				{
 					toolStripButton[6].Enabled = false; // Redo
 				}
-				if (placeMode == (int)ph.inspect || placeMode == (int)ph.ready ||
-					placeMode == (int)ph.soluanw)
+				if (placeMode == (int)place.inspect || placeMode == (int)place.ready ||
+					placeMode == (int)place.soluanw)
 				{
 					// currentIndex must be a valid cell here; ImportData always sets it before
 					// this is called.
@@ -818,7 +818,7 @@ namespace NumPlace
 			// current puzzle untouched.
 			colorMode = (int)color.bk;
 			pLevel = 0;
-			ResetNumberTable((int)res.full);
+			ResetNumberTable((int)reset.full);
 			lastFile = file;
 
 			// ファイルから行データを取得
@@ -898,7 +898,7 @@ namespace NumPlace
 			}
 			datalist.Clear();
 			datafields.Clear();
-			placeMode = placeMode0 = (int)ph.ready;
+			placeMode = placeMode0 = (int)place.ready;
 			solveUnspec = false;
 			cvData.Clear();
 			cvCount = undoCount = redoCount = 0;
@@ -971,7 +971,7 @@ namespace NumPlace
 			if (nullCount > 64)
 			{
 				// 空欄が多い場合
-				pLevel = (int)lv.setnum;
+				pLevel = (int)level.setnum;
 				specMode = (int)spec.place;
 				ButtonEnable(false);
 				SetToolStrip(false);
@@ -985,7 +985,7 @@ namespace NumPlace
 			{
 				// 解答データが揃っていない
 				pair.Clear();
-				placeMode = (int)ph.options;
+				placeMode = (int)place.options;
 				tempData.Initialize();
 				// tempData takes a snapshot of the current board, which GetWholeSolution can work
 				// on without touching currentData.
@@ -1168,12 +1168,12 @@ namespace NumPlace
 
 		private void OnPrint(int flags)
 		{
-			if (flags == (int)pt.prvw)
+			if (flags == (int)output.prvw)
 			{
 				previewDlg = new PrintPreviewDialog();
 				previewDlg.ClientSize = new Size((int)formWidth, (int)formHeight);
 			}
-			else if (flags == (int)pt.print)
+			else if (flags == (int)output.print)
 			{
 				printDlg = new PrintDialog();
 			}
@@ -1187,12 +1187,12 @@ namespace NumPlace
 			doc.DefaultPageSettings.Landscape = landScape;
 			linecount = printPage = 0;
 			doc.PrintPage += new PrintPageEventHandler(PrintCanvas);
-			if (flags == (int)pt.prvw)
+			if (flags == (int)output.prvw)
 				{
 				previewDlg.Document = doc;
 				previewDlg.ShowDialog();
 			}
-			else if (flags == (int)pt.print)
+			else if (flags == (int)output.print)
 			{
 				printDlg.Document = doc;
 				printDlg.AllowSomePages = true;
