@@ -729,13 +729,13 @@ namespace NumPlace
 		/// </summary>
 		private string SpecificCellValue(int col, int row)
 		{
-			bool abc = false;
+			bool decided = false;
 			string gValue = string.Empty;
 			List<string> list0 = GetValueToUse(col, row);
 			if (list0.Count == 1)
 			{
 				gValue = list0[0];
-				abc = true;
+				decided = true;
 			}
 			else
 			{
@@ -745,17 +745,17 @@ namespace NumPlace
 				{
 					if (list0.Count > 1)
 					{
-						abc = true;
+						decided = true;
 						int startRow, startCol;
 						startRow = (blockLength * (row / blockLength));
 						startCol = (blockLength * (col / blockLength));
-						for (int tempBit = 0; tempBit < list0.Count; ++tempBit)
+						for (int i = 0; i < list0.Count; ++i)
 						{
-							gValue = list0[tempBit];
-							abc = true;
+							gValue = list0[i];
+							decided = true;
 							for (int rr = startRow; rr < (startRow + blockLength); ++rr)
 							{
-								if (!abc) break;
+								if (!decided) break;
 								for (int cc = startCol; cc < (startCol + blockLength); ++cc)
 								{
 									if (cc == col && rr == row) continue;
@@ -766,16 +766,16 @@ namespace NumPlace
 									{
 										if (!(GetUsedValues(cc, rr)).Contains(gValue))
 										{
-											abc = false;
+											decided = false;
 											break;
 										}
 									}
 								}
 							}
-							if (abc) break;
+							if (decided) break;
 							else
 							{
-								abc = true;
+								decided = true;
 								for (int cc = 0; cc < gridDimension; ++cc)
 								{
 									if (cc == col) continue;
@@ -783,16 +783,16 @@ namespace NumPlace
 									{
 										if (!(GetUsedValues(cc, row)).Contains(gValue))
 										{
-											abc = false;
+											decided = false;
 											break;
 										}
 									}
 								}
 							}
-							if (abc) break;
+							if (decided) break;
 							else
 							{
-								abc = true;
+								decided = true;
 								for (int rr = 0; rr < gridDimension; ++rr)
 								{
 									if (rr == row) continue;
@@ -800,20 +800,20 @@ namespace NumPlace
 									{
 										if (!(GetUsedValues(col, rr)).Contains(gValue))
 										{
-											abc = false;
+											decided = false;
 											break;
 										}
 									}
 								}
 							}
-							if (abc) break;
+							if (decided) break;
 						}
 						// Fallback for a locked pair. If two digits have the same block positions,
 						// a 2-cell set shared by both, then the cells in lsNT are reserved for the
 						// digits in lsS.
-						if (!abc)
+						if (!decided)
 						{
-							bool adb = true;
+							bool unlocked = true;
 							List<int>[] lsNV = new List<int>[gridDimension];
 							for (int pxx = 0; pxx < lsNV.Length; ++pxx) lsNV[pxx] = new List<int>();
 							for (int rr = startRow; rr < (startRow + blockLength); ++rr)
@@ -839,48 +839,48 @@ namespace NumPlace
 							}
 							List<int> lsNT = new List<int>(), lsS = new List<int>();
 
-							for (int tempBit = 0; tempBit < lsNV.Length; ++tempBit)
+							for (int i = 0; i < lsNV.Length; ++i)
 							{
-								if (lsNV[tempBit].Count >= 2)
+								if (lsNV[i].Count >= 2)
 								{
-									for (int zz = (tempBit + 1); zz < lsNV.Length; ++zz)
+									for (int zz = (i + 1); zz < lsNV.Length; ++zz)
 									{
-										if (lsNV[zz].Count == lsNV[tempBit].Count)
+										if (lsNV[zz].Count == lsNV[i].Count)
 										{
 											bool notShared = false;
 											lsNT.Clear();
 											lsS.Clear();
-											for (int pxx = 0; pxx < lsNV[tempBit].Count; ++pxx)
+											for (int pxx = 0; pxx < lsNV[i].Count; ++pxx)
 											{
-												if (!(lsNV[zz]).Contains(lsNV[tempBit][pxx]))
+												if (!(lsNV[zz]).Contains(lsNV[i][pxx]))
 												{
 													notShared = true;
 													break;
 												}
 												else
 												{
-													if (!lsNT.Contains(lsNV[tempBit][pxx])) lsNT.Add(lsNV[tempBit][pxx]);
+													if (!lsNT.Contains(lsNV[i][pxx])) lsNT.Add(lsNV[i][pxx]);
 												}
 											}
 											if (!notShared)
 											{
-												if (lsS.IndexOf(tempBit + 1) == -1) lsS.Add(tempBit + 1);
+												if (lsS.IndexOf(i + 1) == -1) lsS.Add(i + 1);
 												if (lsS.IndexOf(zz + 1) == -1) lsS.Add(zz + 1);
 												// The search stops once the number of digits sharing
 												// the position set equals the number of positions,
 												// for example 2 digits in 2 cells.
-												if (lsNV[tempBit].Count == lsS.Count)
+												if (lsNV[i].Count == lsS.Count)
 												{
-													adb = false;
+													unlocked = false;
 													break;
 												}
 											}
 										}
 									}
-									if (!adb) break;
+									if (!unlocked) break;
 								}
 							}
-							if (!adb)
+							if (!unlocked)
 							{
 								int sAll = col + row * gridDimension;
 								// The target cell must lie outside the locked cells. A candidate
@@ -892,18 +892,18 @@ namespace NumPlace
 									{
 										if (!lsS.Contains(int.Parse(list0[xx])))
 										{
-											adb = false;
+											unlocked = false;
 											for (int zz = 0; zz < lsNV[int.Parse(list0[xx]) - 1].Count; ++zz)
 											{
 												if (lsNV[int.Parse(list0[xx]) - 1][zz] != sAll && !lsNT.Contains(lsNV[int.Parse(list0[xx]) - 1][zz]))
 												{
-													adb = true;
+													unlocked = true;
 													break;
 												}
 											}
-											if (!adb)
+											if (!unlocked)
 											{
-												abc = true;
+												decided = true;
 												gValue = list0[xx];
 												break;
 											}
@@ -913,13 +913,13 @@ namespace NumPlace
 							}
 							lsNT.Clear();
 							lsS.Clear();
-							for (int tempBit = 0; tempBit < lsNV.Length; ++tempBit) lsNV[tempBit].Clear();
+							for (int i = 0; i < lsNV.Length; ++i) lsNV[i].Clear();
 						}
 					}
 				}
 			}
 			list0.Clear();
-			return abc ? gValue : string.Empty;
+			return decided ? gValue : string.Empty;
 		}
 
 		/// <summary>
@@ -929,20 +929,20 @@ namespace NumPlace
 		private bool TwinCell(int col, int row, List<string> list0)
 		{
 			List<string> list1 = GetValueToUse(col, row);
-			bool abc = false;
+			bool twin = false;
 			if (list1.Count == list0.Count)
 			{
-				abc = true;
-				for (int tempBit = 0; tempBit < list0.Count; ++tempBit)
+				twin = true;
+				for (int i = 0; i < list0.Count; ++i)
 				{
-					if (!list1.Contains(list0[tempBit]))
+					if (!list1.Contains(list0[i]))
 					{
-						abc = false;
+						twin = false;
 						break;
 					}
 				}
 			}
-			return abc;
+			return twin;
 		}
 
 		/// <summary>

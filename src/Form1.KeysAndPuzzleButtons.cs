@@ -224,7 +224,7 @@ namespace NumPlace
                     saveData = true;
                 }
                 int intDirection = 0;
-                bool b = false;
+                bool askReuse = false;
                 // In modes 3 and 6, and in negative modes, the board is always started fresh
                 // without asking.
                 if (placeMode >= 0 && placeMode != 3 && placeMode != 6)
@@ -233,11 +233,12 @@ namespace NumPlace
                     {
                         for (int i2 = 0; i2 < gridDimension; i2++)
                         {
-                            // The break leaves only the inner loop; this still sets b correctly.
-                            if (!isReadOnly[i2 + (i1 * gridDimension)]) { b = true; break; }
+                            // The break leaves only the inner loop; this still sets askReuse
+                            // correctly.
+                            if (!isReadOnly[i2 + (i1 * gridDimension)]) { askReuse = true; break; }
                         }
                     }
-                    if (b)
+                    if (askReuse)
                     {
                         DialogResult crdResult = MessageBox.Show("現在のパズルを利用しますか？", string.Empty, MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question);
                         // Answering Yes passes direction 3 to ResetNumberTable, which reuses the
@@ -283,8 +284,8 @@ namespace NumPlace
                 ResetCellColor();                       // セルの色をブランクにセットする
                 emptyCell = 0;                          // 未入力のセル数
 
-                bool b0, b1;
-                b0 = b1 = false;
+                bool selected, duplicated;
+                selected = duplicated = false;
 
                 tempData.Initialize();
                 List<Point> lstPoint = new List<Point>();
@@ -302,20 +303,20 @@ namespace NumPlace
                             colorIndex[index] = 1;               // 色付けインデックスを戻す
                             backColor[index] = 0;
                             emptyCell++;                         // 未入力のセル数をカウントアップ
-                            if (!b0)
+                            if (!selected)
                             {
                                 currentIndex = index;     // 最初に見つけた空白セルを指す
-                                b0 = true;
+                                selected = true;
                             }
                         }
                         else                                            // 入力が済んでいるセルを探す
                         {
-                            // After the first duplicate hint is found, b1 stays true, and later
-                            // hints are not painted with the pattern colour.
-                            if (GetUsedValues(i2, i1).Contains(currentData[i2, i1])) b1 = true;
+                            // After the first duplicate hint is found, duplicated stays true, and
+                            // later hints are not painted with the pattern colour.
+                            if (GetUsedValues(i2, i1).Contains(currentData[i2, i1])) duplicated = true;
                             isReadOnly[index] = true;            // 空でないセルを読み取り専用に変えておく
                             colorIndex[index] = colorMode;
-                            if (!b1)
+                            if (!duplicated)
                             {
                                 backColor[i2 + (i1 * gridDimension)] = 1;
                                 textBox[i2 + (i1 * gridDimension)].BackColor = ptrnBackColor;
@@ -327,7 +328,7 @@ namespace NumPlace
                 }
                 // With duplicate hints, every non-hint cell is cleared and the user stays in entry
                 // mode to correct the hints.
-                if (b1)
+                if (duplicated)
                 {
                     for (int i1 = 0; i1 < gridDimension; i1++)
                     {
@@ -410,7 +411,7 @@ namespace NumPlace
                     else if (intSave == 2) return;
                     saveData = true;
                 }
-                bool b = false;
+                bool askReuse = false;
                 int intDirection = 1;
                 // Mode 6 is a pattern puzzle that was stopped. Yes resumes it directly without
                 // resetting the board.
@@ -424,7 +425,7 @@ namespace NumPlace
                         MakePatternedPuzzle();
                         return;
                     }
-                    if (crdResult.Equals(DialogResult.No)) b = true;
+                    if (crdResult.Equals(DialogResult.No)) askReuse = true;
                 }
                 else if (placeMode >= 0)
                 {
@@ -434,13 +435,13 @@ namespace NumPlace
                         {
                             if (!isReadOnly[i2 + (i1 * gridDimension)])
                             {
-                                b = true;
+                                askReuse = true;
                                 break;
                             }
                         }
                     }
                 }
-                if (b)
+                if (askReuse)
                 {
                     DialogResult crdResult = MessageBox.Show("現在のパズルパターンを利用しますか？", string.Empty, MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question);
                     // Pattern mode 3 passes direction 4 to ResetNumberTable and other modes pass
@@ -493,7 +494,7 @@ namespace NumPlace
             int intRow = currentIndex / gridDimension;
             // The hint technique chosen last time (specIndex) is tried first at the current cell.
             string strBoardValue = GetSpecificCellValue(specIndex, ref intCol, ref intRow);
-            bool b = false;
+            bool hasCandidate = false;
 
             if (strBoardValue.Equals(string.Empty))
             {
@@ -505,13 +506,13 @@ namespace NumPlace
                         // digit and unspecified solving is allowed.
                         if (currentData[i2, i1].Equals(string.Empty) && GetValueToUse(i2, i1).Count > 0)
                         {
-                            b = true;
+                            hasCandidate = true;
                             break;
                         }
                     }
-                    if (b) break;
+                    if (hasCandidate) break;
                 }
-                if (b && solveUnspec)
+                if (hasCandidate && solveUnspec)
                 {
                     Cursor = Cursors.WaitCursor;
                     strBoardValue = NextSolution(ref intCol, ref intRow, true);

@@ -678,19 +678,19 @@ namespace NumPlace
             List<string> temporaryData = new List<string>();
             List<int> found = new List<int>();
 
-            int tempFlag = 0;
+            int count = 0;
 
             for (int i = 0; i < gridDimension; i++)
             {
-                // recentData and tempFlag count only the empty cells. found keeps positions within
+                // recentData and count cover only the empty cells. found keeps positions within
                 // recentData, not columns.
                 if (i != col && currentData[i, pt.Y].Equals(string.Empty))
                 {
                     temporaryData = GetValueToUse(i, pt.Y);
                     if (temporaryData.Contains(value))
-                        found.Add(tempFlag);
+                        found.Add(count);
                     recentData.Add(temporaryData);
-                    tempFlag++;
+                    count++;
                 }
             }
 
@@ -703,7 +703,7 @@ namespace NumPlace
                 {
                     if (found.Contains(i) == false && recentData[i].Count >= 2)
                     {
-                        tempFlag = 0;
+                        count = 0;
                         for (int k = 0; k < recentData[i].Count; k++)
                         {
                             for (int index = 0; index < found.Count; index++)
@@ -712,12 +712,12 @@ namespace NumPlace
                                 // shared by two found cells still counts once.
                                 if (recentData[found[index]].Contains(recentData[i][k]))
                                 {
-                                    tempFlag++;
+                                    count++;
                                     break;
                                 }
                             }
                         }
-                        if (tempFlag == recentData[i].Count
+                        if (count == recentData[i].Count
                             && !multipleCheck.Contains(i))
                             multipleCheck.Add(i);
                     }
@@ -763,7 +763,7 @@ namespace NumPlace
             List<string> temporaryData = new List<string>();
             List<int> found = new List<int>();
 
-            int tempFlag = 0;
+            int count = 0;
 
             for (int i = 0; i < gridDimension; i++)
             {
@@ -771,9 +771,9 @@ namespace NumPlace
                 {
                     temporaryData = GetValueToUse(pt.X, i);
                     if (temporaryData.Contains(value))
-                        found.Add(tempFlag);
+                        found.Add(count);
                     recentData.Add(temporaryData);
-                    tempFlag++;
+                    count++;
                 }
             }
 
@@ -784,19 +784,19 @@ namespace NumPlace
                 {
                     if (found.Contains(i) == false && recentData[i].Count >= 2)
                     {
-                        tempFlag = 0;
+                        count = 0;
                         for (int k = 0; k < recentData[i].Count; k++)
                         {
                             for (int index = 0; index < found.Count; index++)
                             {
                                 if (recentData[found[index]].Contains(recentData[i][k]))
                                 {
-                                    tempFlag++;
+                                    count++;
                                     break;
                                 }
                             }
                         }
-                        if (tempFlag == recentData[i].Count
+                        if (count == recentData[i].Count
                             && !multipleCheck.Contains(i))
                             multipleCheck.Add(i);
                     }

@@ -166,10 +166,10 @@ namespace NumPlace
                         if (!flag1) // currentData と solutionData が一致している場合
                         {
                             // The hint goes into the first cell in unspecCell, which is the first
-                            // empty cell in row-major order. The rC and cR pair holds (column,
+                            // empty cell in row-major order. The hintCol and hintRow pair holds (column,
                             // row), even though the names suggest the reverse.
-                            int rC = unspecCell[0][0], cR = unspecCell[0][1];
-                            if (!solutionData[rC, cR].Equals(""))  // solutionData の未確定のマスに入力可能数字があるとき
+                            int hintCol = unspecCell[0][0], hintRow = unspecCell[0][1];
+                            if (!solutionData[hintCol, hintRow].Equals(""))  // solutionData の未確定のマスに入力可能数字があるとき
                             {
                                 // A snapshot of currentData is taken first. Cells that differ from
                                 // tempData are blanked and then restored from this snapshot after
@@ -179,7 +179,7 @@ namespace NumPlace
                                 // The hint is placed only if its value is not already used for
                                 // that cell. Otherwise the grid is restored and the puzzle is
                                 // reported unsolvable.
-                                if (!GetUsedValues(rC, cR).Contains(solutionData[rC, cR]))
+                                if (!GetUsedValues(hintCol, hintRow).Contains(solutionData[hintCol, hintRow]))
                                 {
                                     for (int tr = 0; tr < gridDimension; tr++)
                                     {
@@ -200,7 +200,7 @@ namespace NumPlace
                                             SelectTextBox(currentIndex, false);
                                         }
                                     }
-                                    SelectTextBox(rC + cR * gridDimension, true);
+                                    SelectTextBox(hintCol + hintRow * gridDimension, true);
                                     // currentIndex is read right after the SelectTextBox call, so
                                     // it is expected to point at the newly selected cell by then.
                                     orgColor = colorIndex[currentIndex];
@@ -212,12 +212,12 @@ namespace NumPlace
                                     Array.Copy(tempCurrentData, currentData, gridDimension * gridDimension);
                                     for (int i = cvData.Count - 1; i >= 0; i--)
                                     {
-                                        if (rC == cvData[i][0] && cR == cvData[i][1])
+                                        if (hintCol == cvData[i][0] && hintRow == cvData[i][1])
                                         {
                                             cvData.RemoveAt(i);
                                         }
                                     }
-                                    textBox[currentIndex].Text = solutionData[rC, cR];
+                                    textBox[currentIndex].Text = solutionData[hintCol, hintRow];
                                     unspecCell.Clear();
                                 }
                                 else
@@ -341,10 +341,10 @@ namespace NumPlace
                         // This path runs when specMode is not 1 and solveUnspec is set. It takes
                         // the hint straight from solutionData and then switches to specMode 1
                         // after a successful placement.
-                        int rC = unspecCell[0][0], cR = unspecCell[0][1];
-                        if (!solutionData[rC, cR].Equals("")) // solutionData に解答がある場合
+                        int hintCol = unspecCell[0][0], hintRow = unspecCell[0][1];
+                        if (!solutionData[hintCol, hintRow].Equals("")) // solutionData に解答がある場合
                         {
-                            if (!GetUsedValues(rC, cR).Contains(solutionData[rC, cR]))
+                            if (!GetUsedValues(hintCol, hintRow).Contains(solutionData[hintCol, hintRow]))
                             {
                                 if (currentIndex >= 0)
                                 {
@@ -353,17 +353,17 @@ namespace NumPlace
                                         SelectTextBox(currentIndex, false);
                                     }
                                 }
-                                SelectTextBox(rC + cR * gridDimension, true);
+                                SelectTextBox(hintCol + hintRow * gridDimension, true);
                                 orgColor = colorIndex[currentIndex];
                                 colorIndex[currentIndex] = colorMode;
                                 for (int i = cvData.Count - 1; i >= 0; i--)
                                 {
-                                    if (rC == cvData[i][0] && cR == cvData[i][1])
+                                    if (hintCol == cvData[i][0] && hintRow == cvData[i][1])
                                     {
                                         cvData.RemoveAt(i);
                                     }
                                 }
-                                textBox[currentIndex].Text = solutionData[rC, cR];
+                                textBox[currentIndex].Text = solutionData[hintCol, hintRow];
                                 unspecCell.Clear();
                                 specMode = 1;
                             }
@@ -385,7 +385,7 @@ namespace NumPlace
                         {
                             // If solutionData has no value for the cell, nothing is placed. An
                             // error is reported only when the cell has no candidates at all.
-                            if (GetValueToUse(rC, cR).Count == 0)
+                            if (GetValueToUse(hintCol, hintRow).Count == 0)
                             {
                                 if (specMode < 0)
                                 {
@@ -647,9 +647,9 @@ namespace NumPlace
                     else // 唯一解が存在しない場合
                     {
                         // The fill failed, so the search falls back to repeatedly asking
-                        // NextSolution for forced cells on a grid cleared to the givens. The local
-                        // emptyCell starts from the CanSpecifyCellValue count and increases with
-                        // each placement.
+                        // NextSolution for forced cells on a grid cleared to the givens. solvedCount
+                        // starts from the CanSpecifyCellValue count and increases with each
+                        // placement.
                         for (int tr = 0; tr < gridDimension; tr++)
                         {
                             for (int tc = 0; tc < gridDimension; tc++)
@@ -660,22 +660,22 @@ namespace NumPlace
                                 }
                             }
                         }
-                        int emptyCell = CanSpecifyCellValue(0), cRow = 0, cColumn = 0;
+                        int solvedCount = CanSpecifyCellValue(0), col = 0, row = 0;
                         string value;
                         while (true)
                         {
-                            value = NextSolution(ref cRow, ref cColumn, false);
+                            value = NextSolution(ref col, ref row, false);
                             if (value.Equals(""))
                             {
                                 break;
                             }
-                            currentData[cRow, cColumn] = value;
-                            emptyCell++;
+                            currentData[col, row] = value;
+                            solvedCount++;
                             flag = true;
                         }
-                        // If the forced placements reach the field's emptyCell count, the board
-                        // was solved by forced moves alone. It is then compared with solutionData.
-                        if (emptyCell == this.emptyCell)
+                        // If the forced placements reach the emptyCell count, the board was
+                        // solved by forced moves alone. It is then compared with solutionData.
+                        if (solvedCount == emptyCell)
                         {
                             for (int tr = 0; tr < gridDimension; tr++)
                             {

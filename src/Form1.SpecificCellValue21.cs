@@ -26,16 +26,14 @@ namespace NumPlace
                 return string.Empty;
             }
 
-            // Origin of the block holding the cell. The names are crossed: blockOffset_X is the
-            // first row index of the block and blockOffset_Y the first column index, because
-            // currentData is indexed [col, row]. With blockLength 3 and cell (col 4, row 7),
-            // blockOffset_X = 6 and blockOffset_Y = 3.
-            int blockOffset_X = (this.blockLength * (p_row / this.blockLength));
-            int blockOffset_Y = (this.blockLength * (p_col / this.blockLength));
+            // Origin of the block holding the cell. With blockLength 3 and cell (col 4, row 7),
+            // blockOffset_Row = 6 and blockOffset_Col = 3.
+            int blockOffset_Row = (this.blockLength * (p_row / this.blockLength));
+            int blockOffset_Col = (this.blockLength * (p_col / this.blockLength));
             bool findFlag = false;
-            for (int i = blockOffset_X; i < blockOffset_X + this.blockLength; i++)
+            for (int i = blockOffset_Row; i < blockOffset_Row + this.blockLength; i++)
             {
-                for(int j = blockOffset_Y; j < blockOffset_Y + this.blockLength; j++)
+                for(int j = blockOffset_Col; j < blockOffset_Col + this.blockLength; j++)
                 {
                     // The cell itself is skipped so it cannot match itself as its own twin.
                     if (j == p_col && i == p_row) { continue; }
@@ -62,9 +60,9 @@ namespace NumPlace
                 findValue = valueToUse[i];
                 findFlag = false;
                 List<Point> checkValueExist = new List<Point>();
-                for (int x = blockOffset_X; x < blockOffset_X + this.blockLength; x++)
+                for (int x = blockOffset_Row; x < blockOffset_Row + this.blockLength; x++)
                 {
-                    for (int y = blockOffset_Y; y < blockOffset_Y + this.blockLength; y++)
+                    for (int y = blockOffset_Col; y < blockOffset_Col + this.blockLength; y++)
                     {
                         // Collects other blank block cells that can still take findValue. It needs
                         // both y != p_col and x != p_row, so cells sharing the target's row or
@@ -88,7 +86,7 @@ namespace NumPlace
                 // when GetUsedValues does not already hold findValue.
                 for (int j = 0; j < this.gridDimension; j++)
                 {
-                    if (j >= blockOffset_X && j < blockOffset_X + this.blockLength || !this.currentData[p_col, j].Equals(string.Empty))
+                    if (j >= blockOffset_Row && j < blockOffset_Row + this.blockLength || !this.currentData[p_col, j].Equals(string.Empty))
                     {
                         if (!this.GetUsedValues(p_col, j).Contains(findValue))
                         {
@@ -154,7 +152,7 @@ namespace NumPlace
                             exceptBlockAreaCheckInCheckValuePoint[j] = new List<Point>();
                             for (int y = 0; y < this.gridDimension; y++)
                             {
-                                if (y < blockOffset_Y || y >= blockOffset_Y + this.blockLength)
+                                if (y < blockOffset_Col || y >= blockOffset_Col + this.blockLength)
                                 {
                                     if (this.currentData[y, checkValueExist[j].Y].Equals(string.Empty))
                                     {
@@ -222,7 +220,7 @@ namespace NumPlace
 
                         for (int y = 0; y < this.gridDimension; y++)
                         {
-                            if (y < blockOffset_Y || y >= blockOffset_Y + this.blockLength)
+                            if (y < blockOffset_Col || y >= blockOffset_Col + this.blockLength)
                             {
                                 if (this.currentData[y, onlyValueExistInThisRow[j].Y].Equals(string.Empty))
                                 {
@@ -439,9 +437,9 @@ namespace NumPlace
                 // Row phase. It mirrors the column phase with rows and columns swapped. It runs
                 // for this candidate whenever the column phase did not break out of the loop.
                 checkValueExist = new List<Point>();
-                for (int y = blockOffset_X; y < blockOffset_X + this.blockLength; y++)
+                for (int y = blockOffset_Row; y < blockOffset_Row + this.blockLength; y++)
                 {
-                    for (int x = blockOffset_Y; x < blockOffset_Y + this.blockLength; x++)
+                    for (int x = blockOffset_Col; x < blockOffset_Col + this.blockLength; x++)
                     {
                         if (y != p_row && x != p_col &&
                             this.currentData[x, y].Equals(string.Empty) &&
@@ -459,7 +457,7 @@ namespace NumPlace
                     // As in the column phase, columns inside the block and filled cells go into
                     // exceptBlockAreaValueExist, and open cells outside the block into
                     // onlyValueExistInThisRow.
-                    if (j >= blockOffset_Y && j < blockOffset_Y + this.blockLength || !this.currentData[j, p_row].Equals(string.Empty))
+                    if (j >= blockOffset_Col && j < blockOffset_Col + this.blockLength || !this.currentData[j, p_row].Equals(string.Empty))
                     {
                         if (!this.GetUsedValues(j, p_row).Contains(findValue))
                         {
@@ -515,7 +513,7 @@ namespace NumPlace
                         // block that can take findValue.
                         for (int x = 0; x < this.gridDimension; x++)
                         {
-                            if (x < blockOffset_X || x >= blockOffset_X + this.blockLength)
+                            if (x < blockOffset_Row || x >= blockOffset_Row + this.blockLength)
                             {
                                 if (this.currentData[checkValueExist[j].X, x].Equals(string.Empty))
                                 {
@@ -573,7 +571,7 @@ namespace NumPlace
 
                     for (int x = 0; x < this.gridDimension; x++)
                     {
-                        if (x < blockOffset_X || x >= blockOffset_X + this.blockLength)
+                        if (x < blockOffset_Row || x >= blockOffset_Row + this.blockLength)
                         {
                             if (this.currentData[onlyValueExistInThisRow[j].X, x].Equals(string.Empty))
                             {
