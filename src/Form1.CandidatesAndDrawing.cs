@@ -1163,7 +1163,7 @@ namespace NumPlace
 						// grid.
 						using (SolidBrush brush = new SolidBrush(textBox[ii].ForeColor))
 							gr.DrawString(textBox[ii].Text, textBox[ii].Font, brush,
-								new PointF((float)po.X + c * (int)(cellSize) + ((int)(cellSize) - sizeText.Width) / 2 + 1, (float)po.Y + r * (int)(cellSize) + ((int)(cellSize) - sizeText.Height) / 2 + 3));
+								new PointF(po.X + c * (int)(cellSize) + ((int)(cellSize) - sizeText.Width) / 2 + 1, po.Y + r * (int)(cellSize) + ((int)(cellSize) - sizeText.Height) / 2 + 3));
 					}
 
 				}

@@ -29,7 +29,7 @@ namespace NumPlace
             cvMode = 0;
             // Levels 0 and 1 take the else branch further down. Level 2 and higher must first
             // build or confirm a solution from the given cells.
-            solveUnspec = pLevel < 2 ? true : false;
+            solveUnspec = pLevel < 2;
             // If the current cell is still shown in a highlight colour, it is deselected so that
             // colour does not remain on screen during the check.
             if (currentIndex >= 0 && !isReadOnly[currentIndex])
@@ -107,7 +107,7 @@ namespace NumPlace
                     if (iUnfixedCell == 0 && bData)
                     {
                         solutionData = new string[gridDimension, gridDimension];
-                        Array.Copy((string[,])currentData.Clone(), solutionData, gridDimension * gridDimension);
+                        Array.Copy(currentData, solutionData, gridDimension * gridDimension);
                     }
 
                     if (iUnfixedCell > 0)
@@ -178,7 +178,7 @@ namespace NumPlace
                     SetToolStrip(false);
                     this.Cursor = Cursors.AppStarting;
                     currentThread = new Thread(new ParameterizedThreadStart(GetPuzzleSolution));
-                    currentThread.Start((string[,])currentData.Clone());
+                    currentThread.Start(currentData.Clone());
                     return;
                 }
                 else
@@ -298,11 +298,11 @@ namespace NumPlace
             // Uses altData or tempData only when that grid is the sole one matching the player. In
             // every other case solutionData is used.
             if (!correct && !correct0 && correct1)
-                Array.Copy((string[,])altData.Clone(), pData, gridDimension * gridDimension);
+                Array.Copy(altData, pData, gridDimension * gridDimension);
             else if (!correct && correct0 && !correct1)
-                Array.Copy((string[,])tempData.Clone(), pData, gridDimension * gridDimension);
+                Array.Copy(tempData, pData, gridDimension * gridDimension);
             else
-                Array.Copy((string[,])solutionData.Clone(), pData, gridDimension * gridDimension);
+                Array.Copy(solutionData, pData, gridDimension * gridDimension);
 
             // Restores the mode saved when the check started, before the cells are redrawn.
             placeMode = placeMode0;
@@ -456,7 +456,7 @@ namespace NumPlace
             int index = 0;
             foreach (Object item in button)
             {
-                if (((Button)item).Equals((Button)sender))
+                if (item.Equals(sender))
                 {
                     SetCellValue(index - 6);
                     break;
@@ -569,7 +569,7 @@ namespace NumPlace
 
                 FillNumberTable();
                 filledData = new string[gridDimension, gridDimension];
-                Array.Copy((string[,])currentData.Clone(), filledData, gridDimension * gridDimension);
+                Array.Copy(currentData, filledData, gridDimension * gridDimension);
 
                 do
                 {
@@ -612,7 +612,7 @@ namespace NumPlace
                                         currentData[iCol, iRow] = string.Empty;
 
                             tmpltData = new string[gridDimension, gridDimension];
-                            Array.Copy((string[,])currentData.Clone(), tmpltData, gridDimension * gridDimension);
+                            Array.Copy(currentData, tmpltData, gridDimension * gridDimension);
                             pt = new Point(-1, -1);
                             hardCount = 0;
                             #region 解1 の場合は、そのまま次の処理に進む
@@ -740,7 +740,7 @@ namespace NumPlace
                                                     // to the best template found so far before the next
                                                     // try.
                                                     currentData.Initialize();
-                                                    Array.Copy((string[,])tmpltData.Clone(), currentData, gridDimension * gridDimension);
+                                                    Array.Copy(tmpltData, currentData, gridDimension * gridDimension);
                                                 }
                                                 if (saved1 || saved0)
                                                     break;
@@ -750,7 +750,7 @@ namespace NumPlace
                                                 // The clashing cells blanked so far go back as they were.
                                                 for (int j = 0; j < ptList.Count; j++)
                                                     isReadOnly[ptList[j].X + ptList[j].Y * gridDimension] = true;
-                                                Array.Copy((string[,])tmpltData.Clone(), currentData, gridDimension * gridDimension);
+                                                Array.Copy(tmpltData, currentData, gridDimension * gridDimension);
                                             }
                                         }
                                     }
@@ -831,7 +831,7 @@ namespace NumPlace
                 if (solved)
                 {
                     solutionData.Initialize();
-                    Array.Copy((string[,])currentData.Clone(), solutionData, gridDimension * gridDimension);
+                    Array.Copy(currentData, solutionData, gridDimension * gridDimension);
 
                     // A level-1 result is tested for a unique solution. The generated grid stays
                     // in solutionData as the reference, the non-pattern cells are blanked, and
@@ -851,7 +851,7 @@ namespace NumPlace
                                     isReadOnly[iCol + iRow * gridDimension] = true;
 
                         tempData.Initialize();
-                        Array.Copy((string[,])currentData.Clone(), tempData, gridDimension * gridDimension);
+                        Array.Copy(currentData, tempData, gridDimension * gridDimension);
                         placeMode = 2;
                         count = CanSpecifyCellValue(0);
                         if (count < emptyCell)
@@ -952,7 +952,7 @@ namespace NumPlace
             tempData.Initialize();
             // tempData keeps the freshly shown puzzle, and CertificateSolution later compares
             // against it.
-            Array.Copy((string[,])currentData.Clone(), tempData, gridDimension * gridDimension);
+            Array.Copy(currentData, tempData, gridDimension * gridDimension);
 
             if (count > 0)
             {
@@ -969,7 +969,7 @@ namespace NumPlace
                 if (placeMode0 != 1 && placeMode != 5)
                     SetStatusLabel(1, string.Format("空白マス数：{0}", emptyCell));
                 timeCount = 0;
-                solveUnspec = pLevel < 2 ? true : false;
+                solveUnspec = pLevel < 2;
                 placeMode0 = 4;
                 placeMode = placeMode0;
                 ButtonEnable(true);
@@ -1008,7 +1008,7 @@ namespace NumPlace
             double elapsedSec = 0;
 
             if (placeMode != 0 && placeMode != 3)       // 推測部分を次のループで保存しておく
-                Array.Copy((string[,])currentData.Clone(), readOnlyData, gridDimension * gridDimension);
+                Array.Copy(currentData, readOnlyData, gridDimension * gridDimension);
 
             bool solved;
             do
@@ -1111,7 +1111,7 @@ namespace NumPlace
             string[,] bakData = new string[gridDimension, gridDimension];
             string[,] lessData = new string[gridDimension, gridDimension];
             // lessData is the state on entry. It is restored whenever no value works at a cell.
-            Array.Copy((string[,])currentData.Clone(), lessData, gridDimension * gridDimension);
+            Array.Copy(currentData, lessData, gridDimension * gridDimension);
 
             for (int iRow = 0; iRow < gridDimension; iRow++)
             {
@@ -1125,7 +1125,7 @@ namespace NumPlace
                         if (nList.Count > 0)
                         {
                             bakData = new string[gridDimension, gridDimension];
-                            Array.Copy((string[,])currentData.Clone(), bakData, gridDimension * gridDimension);
+                            Array.Copy(currentData, bakData, gridDimension * gridDimension);
                             for (int i = 0; i < nList.Count; i++)
                             {
                                 currentData[iCol, iRow] = nList[i];
@@ -1138,7 +1138,7 @@ namespace NumPlace
                                 // Rolls back to the state before this value was tried, including
                                 // any cells deduction filled.
                                 currentData.Initialize();
-                                Array.Copy((string[,])bakData.Clone(), currentData, gridDimension * gridDimension);
+                                Array.Copy(bakData, currentData, gridDimension * gridDimension);
                             }
                             if (!solved)
                             {

@@ -171,7 +171,7 @@ namespace NumPlace {
                                 // + 1 for the upper rows, one fewer below the middle). The
                                 // point-symmetric partner of each chosen cell is added explicitly,
                                 // so the pattern stays symmetric about the centre.
-                                for (int j = 0; j < (int)(i <= (int)((float)gridDimension / 2f) ? (int)((float)gridDimension / 2f) + 1 : (int)((float)gridDimension / 2f)); j++) {       //i：現在の行,j：セル間ピッチで移動する列
+                                for (int j = 0; j < (i <= gridDimension / 2 ? gridDimension / 2 + 1 : gridDimension / 2); j++) {       //i：現在の行,j：セル間ピッチで移動する列
 
                                     int k = j + i * gridDimension;
 
@@ -258,7 +258,7 @@ namespace NumPlace {
 
             // cd keeps the board after the pure-logic pass, in case the speculative solve needs to
             // restart from it.
-            Array.Copy((string[,])currentData.Clone(), cd, gridDimension * gridDimension);
+            Array.Copy(currentData, cd, gridDimension * gridDimension);
 
             // If logic alone fills every empty cell, the puzzle has a unique solution (specMode
             // 0).
@@ -394,7 +394,7 @@ namespace NumPlace {
 
             string[,] cd = new string[gridDimension, gridDimension];
 
-            Array.Copy((string[,])currentData.Clone(), cd, gridDimension * gridDimension);
+            Array.Copy(currentData, cd, gridDimension * gridDimension);
 
             int count1, count2, emptyCount;
 
@@ -449,7 +449,7 @@ namespace NumPlace {
 
             string[,] cd2 = new string[gridDimension, gridDimension];
 
-            Array.Copy((string[,])currentData.Clone(), cd2, gridDimension * gridDimension);
+            Array.Copy(currentData, cd2, gridDimension * gridDimension);
 
             for (int i = 0; i < gridDimension; i++) {        //solutionButton
 
@@ -505,7 +505,7 @@ namespace NumPlace {
             if (!flag) {                            //パズルが非一意性を持っている
 
                 currentData.Initialize();
-                Array.Copy((string[,])cd2.Clone(), currentData, gridDimension * gridDimension);
+                Array.Copy(cd2, currentData, gridDimension * gridDimension);
 
                 for (int i = 0; i < gridDimension; i++) {
 
@@ -525,7 +525,7 @@ namespace NumPlace {
                 currentData.Initialize();
                 // The board is restored from the snapshot taken on entry, whatever the check
                 // found.
-                Array.Copy((string[,])cd.Clone(), currentData, gridDimension * gridDimension);
+                Array.Copy(cd, currentData, gridDimension * gridDimension);
 
 
 
@@ -556,7 +556,7 @@ namespace NumPlace {
                     GetPuzzleSolution(cd);
                     
                     currentData.Initialize();
-                    Array.Copy((string[,])cd.Clone(), currentData, gridDimension * gridDimension);
+                    Array.Copy(cd, currentData, gridDimension * gridDimension);
                 }
 
 
@@ -574,7 +574,7 @@ namespace NumPlace {
                     if (placeMode0 == 4) {
 
                         currentData.Initialize();
-                        Array.Copy((string[,])cd.Clone(), currentData, gridDimension * gridDimension);
+                        Array.Copy(cd, currentData, gridDimension * gridDimension);
                     }
 
                     Invoke(setStatusLabelDelegate, 1, string.Format("空白マス数：{0}", emptyCell));
@@ -592,7 +592,7 @@ namespace NumPlace {
 
                 if (placeMode0 == 1) {
                     currentData = new string[gridDimension, gridDimension];
-                    Array.Copy((string[,])tempData.Clone(), currentData, gridDimension * gridDimension);
+                    Array.Copy(tempData, currentData, gridDimension * gridDimension);
 
                     //次のセルの数値を求める
 
@@ -634,7 +634,7 @@ namespace NumPlace {
 
             string[,] cd = new string[gridDimension, gridDimension];
 
-            Array.Copy((string[,])currentData.Clone(), cd, gridDimension * gridDimension);
+            Array.Copy(currentData, cd, gridDimension * gridDimension);
 
             int emptyCount = 0;
 
@@ -759,7 +759,7 @@ namespace NumPlace {
                             if (emptyCount < 21) {
                                 string[,] sd = new string[gridDimension, gridDimension];
 
-                                Array.Copy((string[,])solutionData.Clone(), sd, gridDimension * gridDimension);
+                                Array.Copy(solutionData, sd, gridDimension * gridDimension);
 
                                 flag = PuzzleSpecMode((string[,])cd.Clone(), new string[0, 0]);
 
@@ -786,7 +786,7 @@ namespace NumPlace {
                     // The search did not finish, so the board is rebuilt from solutionData and any
                     // still-empty editable cell clears flag.
                     currentData.Initialize();
-                    Array.Copy((string[,])solutionData.Clone(), currentData, gridDimension * gridDimension);
+                    Array.Copy(solutionData, currentData, gridDimension * gridDimension);
                     flag = true;
 
                     for (int i = 0; i < gridDimension; i++) {
@@ -842,10 +842,10 @@ namespace NumPlace {
             // board goes back to the entry snapshot.
             if (!flag) {
 
-                Array.Copy((string[,])currentData.Clone(), sd2, gridDimension * gridDimension);
+                Array.Copy(currentData, sd2, gridDimension * gridDimension);
 
                 currentData.Initialize();
-                Array.Copy((string[,])cd.Clone(), currentData, gridDimension * gridDimension);
+                Array.Copy(cd, currentData, gridDimension * gridDimension);
 
                 for (int i = 0; i < gridDimension; i++) {
 
@@ -866,7 +866,7 @@ namespace NumPlace {
                 if (flag) {
 
                     currentData.Initialize();
-                    Array.Copy((string[,])sd2.Clone(), currentData, gridDimension * gridDimension);
+                    Array.Copy(sd2, currentData, gridDimension * gridDimension);
                 }
             }
 
@@ -893,10 +893,10 @@ namespace NumPlace {
             // With solveAnyway set, the search starts from solutionData instead of the live board,
             // so deductions already recorded there are kept.
             if (solveAnyway) {
-                Array.Copy((string[,])solutionData.Clone(), cd, gridDimension * gridDimension);
+                Array.Copy(solutionData, cd, gridDimension * gridDimension);
             }
             else {
-                Array.Copy((string[,])currentData.Clone(), cd, gridDimension * gridDimension);
+                Array.Copy(currentData, cd, gridDimension * gridDimension);
             }
 
             List<string> mixStr = new List<string>();
@@ -949,7 +949,7 @@ namespace NumPlace {
                     if (!isPlaced) {
 
                         currentData.Initialize();
-                        Array.Copy((string[,])cd, currentData, gridDimension * gridDimension);
+                        Array.Copy(cd, currentData, gridDimension * gridDimension);
 
                         // The candidate is a mixed-radix counter built from count. list[0] picks
                         // an index into strList for the first unspec cell, and list[1..iMax] are
@@ -1166,7 +1166,7 @@ namespace NumPlace {
                 placeMode = 2;
 
                 string[,] cd = new string[gridDimension, gridDimension];
-                Array.Copy((string[,])currentData.Clone(), cd, gridDimension * gridDimension);
+                Array.Copy(currentData, cd, gridDimension * gridDimension);
 
                 if (!solveUnspec) {
                     GetWholeSolution();
@@ -1177,7 +1177,7 @@ namespace NumPlace {
                 }
                 
                 currentData = new string[gridDimension, gridDimension];
-                Array.Copy((string[,])cd.Clone(), currentData, gridDimension * gridDimension);
+                Array.Copy(cd, currentData, gridDimension * gridDimension);
 
                 Invoke(followIsSpecificPuzzleDelegate);
             }
@@ -1192,7 +1192,7 @@ namespace NumPlace {
             if (!inspectMode) {
 
                 currentData.Initialize();
-                Array.Copy((string[,])tempData.Clone(), currentData, gridDimension * gridDimension);
+                Array.Copy(tempData, currentData, gridDimension * gridDimension);
 
                 SetStatusLabel(2, "");
 

@@ -175,7 +175,7 @@ namespace NumPlace
                                 // tempData are blanked and then restored from this snapshot after
                                 // selection, so these temporary blanks never reach the grid.
                                 string[,] tempCurrentData = new string[gridDimension, gridDimension];
-                                Array.Copy((string[,])currentData.Clone(), tempCurrentData, gridDimension * gridDimension);
+                                Array.Copy(currentData, tempCurrentData, gridDimension * gridDimension);
                                 // The hint is placed only if its value is not already used for
                                 // that cell. Otherwise the grid is restored and the puzzle is
                                 // reported unsolvable.
@@ -289,7 +289,7 @@ namespace NumPlace
                             if (!flag2 && !altData[unspecCell[0][0], unspecCell[0][1]].Equals(""))
                             {
                                 tempCurrentData = new string[gridDimension, gridDimension];
-                                Array.Copy((string[,])currentData.Clone(), tempCurrentData, gridDimension * gridDimension);
+                                Array.Copy(currentData, tempCurrentData, gridDimension * gridDimension);
                                 if (!GetUsedValues(unspecCell[0][0], unspecCell[0][1]).Contains(altData[unspecCell[0][0], unspecCell[0][1]]))
                                 {
                                     for (int tr = 0; tr < gridDimension; tr++)
@@ -467,7 +467,7 @@ namespace NumPlace
                                 // UI stays locked until it finishes.
                                 placeMode = 2;
                                 tempData.Initialize();
-                                Array.Copy((string[,])currentData.Clone(), tempData, gridDimension * gridDimension);
+                                Array.Copy(currentData, tempData, gridDimension * gridDimension);
                                 ButtonEnable(false);
                                 SetToolStrip(false);
                                 this.Cursor = Cursors.AppStarting;
@@ -509,7 +509,7 @@ namespace NumPlace
             // tempData is saved because the search overwrites it, and it is restored just before
             // returning.
             string[,] temp = new string[gridDimension, gridDimension];
-            Array.Copy((string[,])tempData.Clone(), temp, gridDimension * gridDimension);
+            Array.Copy(tempData, temp, gridDimension * gridDimension);
             bool flag = false;
             // canDo is the highest count of distinct completions seen so far, and iteraCount
             // limits recursion depth. Both must be reset before every search.
@@ -614,11 +614,11 @@ namespace NumPlace
                         // solutionData is not. Otherwise solutionData is the reference.
                         if (!flag2 && flag3)
                         {
-                            Array.Copy((string[,])tempData.Clone(), data, gridDimension * gridDimension);
+                            Array.Copy(tempData, data, gridDimension * gridDimension);
                         }
                         else
                         {
-                            Array.Copy((string[,])solutionData.Clone(), data, gridDimension * gridDimension);
+                            Array.Copy(solutionData, data, gridDimension * gridDimension);
                         }
                         for (int tr = 0; tr < gridDimension; tr++)
                         {
@@ -744,7 +744,7 @@ namespace NumPlace
             if (data0.Length == gridDimension * gridDimension)
             {
                 currentData = new string[gridDimension, gridDimension];
-                Array.Copy((string[,])data0.Clone(), currentData, gridDimension * gridDimension);
+                Array.Copy(data0, currentData, gridDimension * gridDimension);
             }
             flag = true;
             for (int tr = 0; tr < gridDimension; tr++)
@@ -789,7 +789,7 @@ namespace NumPlace
             // currentData is reset from data before the scan and after every trial, so one trial
             // never leaks into the next.
             currentData = new string[gridDimension, gridDimension];
-            Array.Copy((string[,])data.Clone(), currentData, gridDimension * gridDimension);
+            Array.Copy(data, currentData, gridDimension * gridDimension);
             for (int tr = 0; tr < gridDimension; tr++)
             {
                 for (int tc = 0; tc < gridDimension; tc++)
@@ -811,7 +811,7 @@ namespace NumPlace
                     tempData = new string[gridDimension, gridDimension];
                     // solutionData is copied here because the recursion may change it. The else
                     // branch puts the copy back before recursing.
-                    Array.Copy((string[,])solutionData.Clone(), tempData, gridDimension * gridDimension);
+                    Array.Copy(solutionData, tempData, gridDimension * gridDimension);
                     currentData[cell[i][0], cell[i][1]] = valueToUse[j];
                     if (CanSpecifyCellValue(0) == cell.Count - 1)
                     {
@@ -886,7 +886,7 @@ namespace NumPlace
                         IterativelyPuzzleSpecMode((string[,])currentData.Clone());
                     }
                     currentData = new string[gridDimension, gridDimension];
-                    Array.Copy((string[,])data.Clone(), currentData, gridDimension * gridDimension);
+                    Array.Copy(data, currentData, gridDimension * gridDimension);
                 }
                 // canDo only ever rises, so keeping the maximum preserves the strongest evidence
                 // of non-uniqueness.
@@ -899,7 +899,7 @@ namespace NumPlace
                 if (!flag1)
                 {
                     this.tempData = new string[gridDimension, gridDimension];
-                    Array.Copy((string[,])currentData.Clone(), this.tempData, gridDimension * gridDimension);
+                    Array.Copy(currentData, this.tempData, gridDimension * gridDimension);
                     break;
                 }
                 else
@@ -910,7 +910,7 @@ namespace NumPlace
                     }
                 }
                 currentData = new string[gridDimension, gridDimension];
-                Array.Copy((string[,])data.Clone(), currentData, gridDimension * gridDimension);
+                Array.Copy(data, currentData, gridDimension * gridDimension);
             }
             valueToUse.Clear();
             // No completion was found from a single placement. A full grid is judged against
@@ -951,12 +951,12 @@ namespace NumPlace
                     for (int i = 0; i < valueToUse.Count; i++)
                     {
                         currentData = new string[gridDimension, gridDimension];
-                        Array.Copy((string[,])data.Clone(), currentData, gridDimension * gridDimension);
+                        Array.Copy(data, currentData, gridDimension * gridDimension);
                         currentData[cell[0][0], cell[0][1]] = valueToUse[i];
                         // data is replaced by the trial grid and then un-filled after each try, so
                         // the next candidate starts from the same empty cells.
                         data = new string[gridDimension, gridDimension];
-                        Array.Copy((string[,])currentData.Clone(), data, gridDimension * gridDimension);
+                        Array.Copy(currentData, data, gridDimension * gridDimension);
                         IterativelyPuzzleSpecMode1(data);
                         if (canDo > 0)
                         {
@@ -987,7 +987,7 @@ namespace NumPlace
             string[,] tempData;
             List<int[]> cell = new List<int[]>();
             currentData = new string[gridDimension, gridDimension];
-            Array.Copy((string[,])data.Clone(), currentData, gridDimension * gridDimension);
+            Array.Copy(data, currentData, gridDimension * gridDimension);
             for (int tr = 0; tr < gridDimension; tr++)
             {
                 for (int tc = 0; tc < gridDimension; tc++)
@@ -1007,7 +1007,7 @@ namespace NumPlace
                 for (int j = 0; j < valueToUse.Count; j++)
                 {
                     tempData = new string[gridDimension, gridDimension];
-                    Array.Copy((string[,])solutionData.Clone(), tempData, gridDimension * gridDimension);
+                    Array.Copy(solutionData, tempData, gridDimension * gridDimension);
                     currentData[cell[i][0], cell[i][1]] = valueToUse[j];
                     if (CanSpecifyCellValue(0) == cell.Count - 1)
                     {
@@ -1071,17 +1071,17 @@ namespace NumPlace
                         // Here each completion is stored. The reset at the end of the loop then
                         // gives the next trial the grid as it was before this one.
                         this.tempData = new string[gridDimension, gridDimension];
-                        Array.Copy((string[,])currentData.Clone(), this.tempData, gridDimension * gridDimension);
+                        Array.Copy(currentData, this.tempData, gridDimension * gridDimension);
                     }
                     else
                     {
                         currentData = new string[gridDimension, gridDimension];
-                        Array.Copy((string[,])data.Clone(), currentData, gridDimension * gridDimension);
+                        Array.Copy(data, currentData, gridDimension * gridDimension);
                         solutionData = new string[gridDimension, gridDimension];
                         Array.Copy(tempData, solutionData, gridDimension * gridDimension);
                     }
                     currentData = new string[gridDimension, gridDimension];
-                    Array.Copy((string[,])data.Clone(), currentData, gridDimension * gridDimension);
+                    Array.Copy(data, currentData, gridDimension * gridDimension);
                 }
                 if (canDo < index)
                 {
@@ -1093,7 +1093,7 @@ namespace NumPlace
                     break;
                 }
                 currentData = new string[gridDimension, gridDimension];
-                Array.Copy((string[,])data.Clone(), currentData, gridDimension * gridDimension);
+                Array.Copy(data, currentData, gridDimension * gridDimension);
             }
             valueToUse.Clear();
             if (canDo == 0)
@@ -1131,10 +1131,10 @@ namespace NumPlace
                     for (int i = 0; i < valueToUse.Count; i++)
                     {
                         currentData = new string[gridDimension, gridDimension];
-                        Array.Copy((string[,])data.Clone(), currentData, gridDimension * gridDimension);
+                        Array.Copy(data, currentData, gridDimension * gridDimension);
                         currentData[cell[0][0], cell[0][1]] = valueToUse[i];
                         data = new string[gridDimension, gridDimension];
-                        Array.Copy((string[,])currentData.Clone(), data, gridDimension * gridDimension);
+                        Array.Copy(currentData, data, gridDimension * gridDimension);
                         IterativelyPuzzleSpecMode1(data);
                         if (canDo > 0)
                         {

@@ -837,7 +837,6 @@ namespace NumPlace
 				datastr.Add(datafields[i].Substring(0, num));
 				text = datafields[i].Substring(num + 1);
 				char[] delimiterchar = { ',' };
-				fields = new string[gridDimension * gridDimension];
 				fields = text.Split(delimiterchar);
 				datalist.Add(fields);
 			}
@@ -858,8 +857,7 @@ namespace NumPlace
 					// here.
 					colorIndex[num] = datalist[ID[(int)dataid.clr]][num].Equals(string.Empty) ?
 						colorMode : int.Parse(datalist[ID[(int)dataid.clr]][num]);
-					isReadOnly[num] = datalist[ID[(int)dataid.read]][num].Equals("1") ?
-						true : false;
+					isReadOnly[num] = datalist[ID[(int)dataid.read]][num].Equals("1");
 					if (!datalist[ID[(int)dataid.dat1]][num].Equals(string.Empty))
 					{
 						currentIndex = num;
@@ -989,7 +987,7 @@ namespace NumPlace
 				tempData.Initialize();
 				// tempData takes a snapshot of the current board, which GetWholeSolution can work
 				// on without touching currentData.
-				Array.Copy((string[,])currentData.Clone(), tempData, gridDimension *
+				Array.Copy(currentData, tempData, gridDimension *
 					gridDimension);
 				ButtonEnable(false);
 				SetToolStrip(false);
@@ -1148,21 +1146,15 @@ namespace NumPlace
 			dlg.PageSettings.Margins.Bottom = (int)Math.Round(bottomMargin * 0.254) * 10;
 			if (dlg.ShowDialog() == DialogResult.OK)
 			{
-				object[] pageSetup =
-				{
-					dlg.PageSettings.Margins,
-					dlg.PageSettings.PaperSize,
-					dlg.PageSettings.Landscape
-				};
 				// The dialog returns margins in hundredths of an inch; these are stored as they
 				// come.
-				leftMargin = ((Margins)pageSetup.GetValue(0)).Left;
-				rightMargin = ((Margins)pageSetup.GetValue(0)).Right;
-				topMargin = ((Margins)pageSetup.GetValue(0)).Top;
-				bottomMargin = ((Margins)pageSetup.GetValue(0)).Bottom;
-				paperSize = (PaperSize)pageSetup.GetValue(1);
+				leftMargin = dlg.PageSettings.Margins.Left;
+				rightMargin = dlg.PageSettings.Margins.Right;
+				topMargin = dlg.PageSettings.Margins.Top;
+				bottomMargin = dlg.PageSettings.Margins.Bottom;
+				paperSize = dlg.PageSettings.PaperSize;
 				paperKind = paperSize.Kind;
-				landScape = (bool)pageSetup.GetValue(2);
+				landScape = dlg.PageSettings.Landscape;
 			}
 		}
 

@@ -1003,7 +1003,7 @@ namespace NumPlace
             int idx = -1;
             for (int i = 0; i < textBox.Length; i++)
             {
-                if (textBox[i].Equals((Label)sender))
+                if (textBox[i].Equals(sender))
                 {
                     idx = i;
                     break;
