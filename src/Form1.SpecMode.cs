@@ -784,7 +784,7 @@ namespace NumPlace
             bool flag1, flag2 = false;
             int index;
             List<string> valueToUse = new List<string>();
-            string[,] tempData;
+            string[,] solutionCopy;
             List<int[]> cell = new List<int[]>();
             // currentData is reset from data before the scan and after every trial, so one trial
             // never leaks into the next.
@@ -808,10 +808,10 @@ namespace NumPlace
                 index = 0;
                 for (int j = 0; j < valueToUse.Count; j++)
                 {
-                    tempData = new string[gridDimension, gridDimension];
+                    solutionCopy = new string[gridDimension, gridDimension];
                     // solutionData is copied here because the recursion may change it. The else
                     // branch puts the copy back before recursing.
-                    Array.Copy(solutionData, tempData, gridDimension * gridDimension);
+                    Array.Copy(solutionData, solutionCopy, gridDimension * gridDimension);
                     currentData[cell[i][0], cell[i][1]] = valueToUse[j];
                     if (CanSpecifyCellValue(0) == cell.Count - 1)
                     {
@@ -882,7 +882,7 @@ namespace NumPlace
                     else
                     {
                         solutionData = new string[gridDimension, gridDimension];
-                        Array.Copy(tempData, solutionData, gridDimension * gridDimension);
+                        Array.Copy(solutionCopy, solutionData, gridDimension * gridDimension);
                         IterativelyPuzzleSpecMode((string[,])currentData.Clone());
                     }
                     currentData = new string[gridDimension, gridDimension];
@@ -984,7 +984,7 @@ namespace NumPlace
             bool flag1, flag2 = false;
             int index;
             List<string> valueToUse = new List<string>();
-            string[,] tempData;
+            string[,] solutionCopy;
             List<int[]> cell = new List<int[]>();
             currentData = new string[gridDimension, gridDimension];
             Array.Copy(data, currentData, gridDimension * gridDimension);
@@ -1006,8 +1006,8 @@ namespace NumPlace
                 index = 0;
                 for (int j = 0; j < valueToUse.Count; j++)
                 {
-                    tempData = new string[gridDimension, gridDimension];
-                    Array.Copy(solutionData, tempData, gridDimension * gridDimension);
+                    solutionCopy = new string[gridDimension, gridDimension];
+                    Array.Copy(solutionData, solutionCopy, gridDimension * gridDimension);
                     currentData[cell[i][0], cell[i][1]] = valueToUse[j];
                     if (CanSpecifyCellValue(0) == cell.Count - 1)
                     {
@@ -1078,7 +1078,7 @@ namespace NumPlace
                         currentData = new string[gridDimension, gridDimension];
                         Array.Copy(data, currentData, gridDimension * gridDimension);
                         solutionData = new string[gridDimension, gridDimension];
-                        Array.Copy(tempData, solutionData, gridDimension * gridDimension);
+                        Array.Copy(solutionCopy, solutionData, gridDimension * gridDimension);
                     }
                     currentData = new string[gridDimension, gridDimension];
                     Array.Copy(data, currentData, gridDimension * gridDimension);
