@@ -739,7 +739,6 @@ namespace NumPlace
                                                     // Unless the target was reached, the grid goes back
                                                     // to the best template found so far before the next
                                                     // try.
-                                                    currentData.Initialize();
                                                     Array.Copy(tmpltData, currentData, gridDimension * gridDimension);
                                                 }
                                                 if (saved1 || saved0)
@@ -830,7 +829,6 @@ namespace NumPlace
 
                 if (solved)
                 {
-                    solutionData.Initialize();
                     Array.Copy(currentData, solutionData, gridDimension * gridDimension);
 
                     // A level-1 result is tested for a unique solution. The generated grid stays
@@ -850,7 +848,6 @@ namespace NumPlace
                                 else
                                     isReadOnly[iCol + iRow * gridDimension] = true;
 
-                        tempData.Initialize();
                         Array.Copy(currentData, tempData, gridDimension * gridDimension);
                         placeMode = 2;
                         count = CanSpecifyCellValue(0);
@@ -949,7 +946,6 @@ namespace NumPlace
             cvMode = cvCount = undoCount = redoCount = 0;
             saveData = false;
 
-            tempData.Initialize();
             // tempData keeps the freshly shown puzzle, and CertificateSolution later compares
             // against it.
             Array.Copy(currentData, tempData, gridDimension * gridDimension);
@@ -1023,7 +1019,6 @@ namespace NumPlace
 
                 if (placeMode != 0 && placeMode != 3)   // 推測部分を currentData に戻す
                 {
-                    currentData.Initialize();
                     Array.Copy(readOnlyData, currentData, gridDimension * gridDimension);
                 }
 
@@ -1137,18 +1132,15 @@ namespace NumPlace
                                     break;
                                 // Rolls back to the state before this value was tried, including
                                 // any cells deduction filled.
-                                currentData.Initialize();
                                 Array.Copy(bakData, currentData, gridDimension * gridDimension);
                             }
                             if (!solved)
                             {
-                                currentData.Initialize();
                                 Array.Copy(lessData, currentData, gridDimension * gridDimension);
                             }
                         }
                         else
                         {
-                            currentData.Initialize();
                             Array.Copy(lessData, currentData, gridDimension * gridDimension);
                         }
                     }

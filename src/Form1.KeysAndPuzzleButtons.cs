@@ -287,7 +287,6 @@ namespace NumPlace
                 bool selected, duplicated;
                 selected = duplicated = false;
 
-                tempData.Initialize();
                 List<Point> lstPoint = new List<Point>();
                 for (int i1 = 0; i1 < gridDimension; i1++)
                 {

@@ -504,7 +504,6 @@ namespace NumPlace {
             // deeper search is skipped.
             if (!flag) {                            //パズルが非一意性を持っている
 
-                currentData.Initialize();
                 Array.Copy(cd2, currentData, gridDimension * gridDimension);
 
                 for (int i = 0; i < gridDimension; i++) {
@@ -522,7 +521,6 @@ namespace NumPlace {
                     }
                 }
 
-                currentData.Initialize();
                 // The board is restored from the snapshot taken on entry, whatever the check
                 // found.
                 Array.Copy(cd, currentData, gridDimension * gridDimension);
@@ -555,7 +553,6 @@ namespace NumPlace {
 
                     GetPuzzleSolution(cd);
                     
-                    currentData.Initialize();
                     Array.Copy(cd, currentData, gridDimension * gridDimension);
                 }
 
@@ -573,7 +570,6 @@ namespace NumPlace {
 
                     if (placeMode0 == 4) {
 
-                        currentData.Initialize();
                         Array.Copy(cd, currentData, gridDimension * gridDimension);
                     }
 
@@ -785,7 +781,6 @@ namespace NumPlace {
 
                     // The search did not finish, so the board is rebuilt from solutionData and any
                     // still-empty editable cell clears flag.
-                    currentData.Initialize();
                     Array.Copy(solutionData, currentData, gridDimension * gridDimension);
                     flag = true;
 
@@ -844,7 +839,6 @@ namespace NumPlace {
 
                 Array.Copy(currentData, sd2, gridDimension * gridDimension);
 
-                currentData.Initialize();
                 Array.Copy(cd, currentData, gridDimension * gridDimension);
 
                 for (int i = 0; i < gridDimension; i++) {
@@ -865,7 +859,6 @@ namespace NumPlace {
 
                 if (flag) {
 
-                    currentData.Initialize();
                     Array.Copy(sd2, currentData, gridDimension * gridDimension);
                 }
             }
@@ -948,7 +941,6 @@ namespace NumPlace {
 
                     if (!isPlaced) {
 
-                        currentData.Initialize();
                         Array.Copy(cd, currentData, gridDimension * gridDimension);
 
                         // The candidate is a mixed-radix counter built from count. list[0] picks
@@ -1191,7 +1183,6 @@ namespace NumPlace {
 
             if (!inspectMode) {
 
-                currentData.Initialize();
                 Array.Copy(tempData, currentData, gridDimension * gridDimension);
 
                 SetStatusLabel(2, "");

@@ -450,9 +450,6 @@ namespace NumPlace
                             }
                             if (flag1)
                             {
-                                // Initialize on a string array does nothing useful; the Array.Copy
-                                // that follows is what overwrites solutionData.
-                                solutionData.Initialize();
                                 Array.Copy(altData, solutionData, gridDimension * gridDimension);
                                 // The call recurses when NextSolution finds a value. If it returns
                                 // empty, the recursion lands back in this branch. That could loop
@@ -466,7 +463,6 @@ namespace NumPlace
                                 // GetWholeSolution runs on a worker thread with placeMode 2. The
                                 // UI stays locked until it finishes.
                                 placeMode = 2;
-                                tempData.Initialize();
                                 Array.Copy(currentData, tempData, gridDimension * gridDimension);
                                 ButtonEnable(false);
                                 SetToolStrip(false);

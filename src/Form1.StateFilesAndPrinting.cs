@@ -795,7 +795,6 @@ namespace NumPlace
 
 			//テキスト取得
 			string text = Encoding.GetEncoding("Shift_JIS").GetString(OriginalData);
-			text.Trim();
 			// Split on '\n' alone, so a "\r" before it stays in each field; cell values are
 			// trimmed below but "Read" compares its field to "1" untrimmed.
 			string[] fields = text.Split('\n');
@@ -984,7 +983,6 @@ namespace NumPlace
 				// 解答データが揃っていない
 				pair.Clear();
 				placeMode = (int)place.options;
-				tempData.Initialize();
 				// tempData takes a snapshot of the current board, which GetWholeSolution can work
 				// on without touching currentData.
 				Array.Copy(currentData, tempData, gridDimension *
@@ -1189,14 +1187,6 @@ namespace NumPlace
 				printDlg.Document = doc;
 				printDlg.AllowSomePages = true;
 				printDlg.UseEXDialog = true;
-			if (doc == null)
-			{
-				MessageBox.Show("null");
-			}
-			if (printDlg == null)
-			{
-				MessageBox.Show("pnull");
-			}
 			if (printDlg.ShowDialog() == DialogResult.OK)
 				{
 					doc.Print();
