@@ -24,7 +24,7 @@ namespace NumPlace
             // placeMode0 records that a check is in progress. CertificateSolution copies it back
             // into placeMode, and FollowPlaceNumberOnTable uses it to choose which follow-up step
             // to run.
-            SetStatusLabel(1, "解答検証中...");
+            SetStatusLabel((int)status.message, "解答検証中...");
             placeMode0 = 5;
             cvMode = 0;
             // Levels 0 and 1 take the else branch further down. Level 2 and higher must first
@@ -365,7 +365,7 @@ namespace NumPlace
 
             if (!isEmpty1)
             {
-                SetStatusLabel(1, "");
+                SetStatusLabel((int)status.message, "");
                 // With no blank cells left, specMode 1 marks the answer as not unique. This
                 // applies when a player value contradicted the reference, or when the puzzle is
                 // level 2.
@@ -387,7 +387,7 @@ namespace NumPlace
             else if (hasEmpty & overwrited)
             {
                 specMode = 2;
-                SetStatusLabel(1, "解答が得られませんでした。");
+                SetStatusLabel((int)status.message, "解答が得られませんでした。");
             }
 
             saveData = false;
@@ -441,8 +441,8 @@ namespace NumPlace
 
             ButtonEnable(true);
             SetToolStrip(true);
-            SetStatusLabel(1, "");
-            SetStatusLabel(2, "");
+            SetStatusLabel((int)status.message, "");
+            SetStatusLabel((int)status.time, "");
             SelectTextBox(currentIndex, false);
             textBox[currentIndex].Focus();
         }
@@ -761,7 +761,7 @@ namespace NumPlace
                                 }
                             }
                             if (iCell < emptyCell)
-                                Invoke(setStatusLabelDelegate, new Object[] { 1, string.Format("目標空白マス：{0}, 到達空白マス：{1}", emptyCell, iCell) });
+                                Invoke(setStatusLabelDelegate, new Object[] { (int)status.message, string.Format("目標空白マス：{0}, 到達空白マス：{1}", emptyCell, iCell) });
                             if (iCell == 0)
                             {
                                 solved = false;
@@ -873,7 +873,7 @@ namespace NumPlace
                 // A failed attempt clears the table on the UI thread in mode 0, then the outer
                 // loop starts over.
                 if (placeMode == 0)
-                    Invoke(resetNumberTableDelegate, new Object[] { 0 });
+                    Invoke(resetNumberTableDelegate, new Object[] { (int)reset.full });
                 retryLoop = true;
             } while (true);
         }
@@ -963,7 +963,7 @@ namespace NumPlace
             {
                 this.Cursor = Cursors.Arrow;
                 if (placeMode0 != 1 && placeMode != 5)
-                    SetStatusLabel(1, string.Format("空白マス数：{0}", emptyCell));
+                    SetStatusLabel((int)status.message, string.Format("空白マス数：{0}", emptyCell));
                 timeCount = 0;
                 solveUnspec = pLevel < 2;
                 placeMode0 = 4;

@@ -163,11 +163,11 @@ namespace NumPlace
             if (!saveData)
             {
                 int intSave = ConfirmSaveData();
-                if (intSave == 1)
+                if (intSave == (int)result.yes)
                 {
                     if (ExportData() == false) return;
                 }
-                else if (intSave == 2) return;
+                else if (intSave == (int)result.cancel) return;
             }
             placeMode = 0;
             colorMode = 0;
@@ -179,7 +179,7 @@ namespace NumPlace
             // current puzzle as it was.
             if (messageDlg.ShowDialog() != DialogResult.OK) return;
             timeCount = 0;
-            ResetNumberTable(0);
+            ResetNumberTable((int)reset.full);
             toolStripButton[7].Enabled = false;
             toolStripButton[8].Enabled = false;
 
@@ -198,8 +198,8 @@ namespace NumPlace
                 ButtonEnable(false);
                 SetToolStrip(false);
                 TimerEnabled(true);
-                SetStatusLabel(1, string.Empty);
-                SetStatusLabel(2, string.Empty);
+                SetStatusLabel((int)status.message, string.Empty);
+                SetStatusLabel((int)status.time, string.Empty);
                 Cursor = Cursors.AppStarting;
                 // The board is filled on a worker thread. Buttons and the toolbar are disabled
                 // first, so the user cannot start a second fill.
@@ -216,14 +216,14 @@ namespace NumPlace
                 if (!saveData)
                 {
                     int intSave = ConfirmSaveData();
-                    if (intSave == 1)
+                    if (intSave == (int)result.yes)
                     {
                         if (ExportData() == false) return;
                     }
-                    else if (intSave == 2) return;
+                    else if (intSave == (int)result.cancel) return;
                     saveData = true;
                 }
-                int intDirection = 0;
+                int resetFlags = (int)reset.full;
                 bool askReuse = false;
                 // In modes 3 and 6, and in negative modes, the board is always started fresh
                 // without asking.
@@ -241,9 +241,9 @@ namespace NumPlace
                     if (askReuse)
                     {
                         DialogResult crdResult = MessageBox.Show("現在のパズルを利用しますか？", string.Empty, MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question);
-                        // Answering Yes passes direction 3 to ResetNumberTable, which reuses the
-                        // current board; No passes 0.
-                        if (crdResult.Equals(DialogResult.Yes)) intDirection = 3;
+                        // Answering Yes passes retain (3) to ResetNumberTable, which reuses the
+                        // current board; No passes full (0).
+                        if (crdResult.Equals(DialogResult.Yes)) resetFlags = (int)reset.retain;
                         else if (crdResult.Equals(DialogResult.Cancel)) return;
                     }
                 }
@@ -255,7 +255,7 @@ namespace NumPlace
                 cvMode = cvCount = undoCount = redoCount = 0;
                 pLevel = 0;                             // パズルレベルを[初級]に設定
                 cvData.Clear();                         // 可逆用リストをクリア
-                ResetNumberTable(intDirection);         // 空白テーブルを作成する！
+                ResetNumberTable(resetFlags);           // 空白テーブルを作成する！
                 SetToolStrip(true);
                 toolStripButton[0].Enabled = false;
                 toolStripButton[7].Enabled = false;
@@ -270,8 +270,8 @@ namespace NumPlace
                     else button[i1].Enabled = true;
                 }
                 TimerEnabled(false);
-                SetStatusLabel(1, "出題が完了したら「出題完了」ボタンをクリックして下さい。");
-                SetStatusLabel(2, string.Empty);
+                SetStatusLabel((int)status.message, "出題が完了したら「出題完了」ボタンをクリックして下さい。");
+                SetStatusLabel((int)status.time, string.Empty);
             }
             else
             {
@@ -280,7 +280,7 @@ namespace NumPlace
                 specMode = -1;                          // 解答パターンを[解析前]に戻す
                 cvMode = cvCount = undoCount = redoCount = 0;
                 cvData.Clear();                          // 可逆用リストをクリア
-                SetStatusLabel(1, string.Empty);
+                SetStatusLabel((int)status.message, string.Empty);
                 ResetCellColor();                       // セルの色をブランクにセットする
                 emptyCell = 0;                          // 未入力のセル数
 
@@ -345,7 +345,7 @@ namespace NumPlace
                     emptyCell = 0;
                     button[1].Text = "出題完了(&M)";
                     UnLockButton();
-                    SetStatusLabel(1, "重複したヒント数字があります。");
+                    SetStatusLabel((int)status.message, "重複したヒント数字があります。");
                     SelectTextBox(currentIndex, false);
                     return;
                 }
@@ -390,7 +390,7 @@ namespace NumPlace
                     // This branch is reached only with no empty cells, that is, a fully filled
                     // board; the count is shown and the buttons are unlocked.
                     UnLockButton();
-                    SetStatusLabel(1, string.Format("空白マス数：{0}", emptyCell));
+                    SetStatusLabel((int)status.message, string.Format("空白マス数：{0}", emptyCell));
                 }
             }
         }
@@ -403,15 +403,15 @@ namespace NumPlace
                 if (!saveData)
                 {
                     int intSave = ConfirmSaveData();
-                    if (intSave == 1)
+                    if (intSave == (int)result.yes)
                     {
                         if (ExportData() == false) return;
                     }
-                    else if (intSave == 2) return;
+                    else if (intSave == (int)result.cancel) return;
                     saveData = true;
                 }
                 bool askReuse = false;
-                int intDirection = 1;
+                int resetFlags = 1;
                 // Mode 6 is a pattern puzzle that was stopped. Yes resumes it directly without
                 // resetting the board.
                 if (placeMode == 6)     // 自動配置プロトタイプが中止状態であればそれを再開する
@@ -443,9 +443,9 @@ namespace NumPlace
                 if (askReuse)
                 {
                     DialogResult crdResult = MessageBox.Show("現在のパズルパターンを利用しますか？", string.Empty, MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question);
-                    // Pattern mode 3 passes direction 4 to ResetNumberTable and other modes pass
-                    // 2; both keep the current pattern.
-                    if (crdResult.Equals(DialogResult.Yes)) intDirection = (placeMode.Equals(3)) ? 4 : 2;
+                    // Pattern mode 3 passes 4 to ResetNumberTable and other modes pass keepfixed
+                    // (2); both keep the current pattern.
+                    if (crdResult.Equals(DialogResult.Yes)) resetFlags = (placeMode.Equals(3)) ? 4 : (int)reset.keepfixed;
                     else if (crdResult.Equals(DialogResult.Cancel)) return;
                 }
 
@@ -454,7 +454,7 @@ namespace NumPlace
                 colorMode = 0;                           // 色付けモードを[消去]に変更
                 cvData.Clear();                          // 可逆用リストをクリア
                 cvCount = undoCount = redoCount = 0;     // 可逆用カウントをクリア
-                ResetNumberTable(intDirection);          // ナンプレ盤を空白にする
+                ResetNumberTable(resetFlags);            // ナンプレ盤を空白にする
 
                 SetToolStrip(true);
                 toolStripButton[0].Enabled = false;
@@ -469,12 +469,12 @@ namespace NumPlace
                     else button[i1].Enabled = true;
                 }
                 TimerEnabled(false);
-                SetStatusLabel(1, "パターンが確定したら「パターン完了」ボタンをクリックして下さい。");
-                SetStatusLabel(2, string.Empty);
+                SetStatusLabel((int)status.message, "パターンが確定したら「パターン完了」ボタンをクリックして下さい。");
+                SetStatusLabel((int)status.time, string.Empty);
             }
             else
             {
-                SetStatusLabel(1, string.Empty);               // プロンプトを消去する
+                SetStatusLabel((int)status.message, string.Empty);               // プロンプトを消去する
                 button[2].Text = "パターン出題(&P)";           // ボタン[パターン完了]のテキストを[パターン出題]に戻す
                 MakePatternedPuzzle();
             }
@@ -487,7 +487,7 @@ namespace NumPlace
             // that time.
             if (Cursor.Equals(Cursors.WaitCursor) || Cursor.Equals(Cursors.AppStarting)) return;
             if (placeMode.Equals(4) || placeMode.Equals(5)) ResetCellColor();
-            SetStatusLabel(1, string.Empty);
+            SetStatusLabel((int)status.message, string.Empty);
             placeMode = placeMode0 = 1;
             int intCol = currentIndex % gridDimension;
             int intRow = currentIndex / gridDimension;

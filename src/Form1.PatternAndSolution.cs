@@ -474,11 +474,11 @@ namespace NumPlace {
 
                 if (inspectMode || !(placeMode0 == 1 || placeMode0 == 4 || placeMode0 == 5)) {
 
-                    Invoke(setStatusLabelDelegate, 1, "パズル解析中...");
+                    Invoke(setStatusLabelDelegate, (int)status.message, "パズル解析中...");
                 }
                 else {
 
-                    Invoke(setStatusLabelDelegate, 1, "解答検証中...");
+                    Invoke(setStatusLabelDelegate, (int)status.message, "解答検証中...");
                 }
 
 
@@ -549,7 +549,7 @@ namespace NumPlace {
                 }
                 else if (specMode < 0) {        //パズルの表示設定
 
-                    Invoke(setStatusLabelDelegate, 1, "パズル解析中...");
+                    Invoke(setStatusLabelDelegate, (int)status.message, "パズル解析中...");
 
                     GetPuzzleSolution(cd);
                     
@@ -573,7 +573,7 @@ namespace NumPlace {
                         Array.Copy(cd, currentData, gridDimension * gridDimension);
                     }
 
-                    Invoke(setStatusLabelDelegate, 1, string.Format("空白マス数：{0}", emptyCell));
+                    Invoke(setStatusLabelDelegate, (int)status.message, string.Format("空白マス数：{0}", emptyCell));
                     Invoke(timerEnabledDelegate, true);
 
                     // Stepping back one index (wrapping to the last cell) makes selectTextBox land
@@ -582,7 +582,7 @@ namespace NumPlace {
                     Invoke(selectTextBoxDelegate, currentIndex, true);
                 }
                 else {
-                    Invoke(setStatusLabelDelegate, 1, "");
+                    Invoke(setStatusLabelDelegate, (int)status.message, "");
                 }
 
 
@@ -1185,19 +1185,19 @@ namespace NumPlace {
 
                 Array.Copy(tempData, currentData, gridDimension * gridDimension);
 
-                SetStatusLabel(2, "");
+                SetStatusLabel((int)status.time, "");
 
                 if (specMode == 1) {
 
-                    SetStatusLabel(1, "唯一解のマスが見つかりません。");
+                    SetStatusLabel((int)status.message, "唯一解のマスが見つかりません。");
                 }
                 else if (specMode == 2) {
 
-                    SetStatusLabel(1, "解答可能のマスが見つかりません。");
+                    SetStatusLabel((int)status.message, "解答可能のマスが見つかりません。");
                 }
                 else {
 
-                    SetStatusLabel(1, "");
+                    SetStatusLabel((int)status.message, "");
                 }
 
             }
@@ -1228,8 +1228,8 @@ namespace NumPlace {
                 s = "解答不能";
             }
 
-            SetStatusLabel(1, "");
-            SetStatusLabel(2, s);
+            SetStatusLabel((int)status.message, "");
+            SetStatusLabel((int)status.time, s);
         }
 
 

@@ -136,7 +136,7 @@ namespace NumPlace
                         else // specMode が 0 以外なら
                         {
                             unspecCell.Clear();
-                            SetStatusLabel(1, "解答不能です。");
+                            SetStatusLabel((int)status.message, "解答不能です。");
                             return;
                         }
                     }
@@ -224,7 +224,7 @@ namespace NumPlace
                                 {
                                     currentData = new string[gridDimension, gridDimension];
                                     Array.Copy(tempCurrentData, currentData, gridDimension * gridDimension);
-                                    SetStatusLabel(1, "解答不能です。");
+                                    SetStatusLabel((int)status.message, "解答不能です。");
                                     unspecCell.Clear();
                                     return;
                                 }
@@ -329,7 +329,7 @@ namespace NumPlace
                                 {
                                     currentData = new string[gridDimension, gridDimension];
                                     Array.Copy(tempCurrentData, currentData, gridDimension * gridDimension);
-                                    SetStatusLabel(1, "解答不能です。");
+                                    SetStatusLabel((int)status.message, "解答不能です。");
                                     unspecCell.Clear();
                                     return;
                                 }
@@ -376,7 +376,7 @@ namespace NumPlace
                                 {
                                     specMode = 2;
                                 }
-                                SetStatusLabel(1, "解答不能です。");
+                                SetStatusLabel((int)status.message, "解答不能です。");
                                 unspecCell.Clear();
                                 return;
                             }
@@ -391,7 +391,7 @@ namespace NumPlace
                                 {
                                     specMode = 2;
                                 }
-                                SetStatusLabel(1, "解答不能です。");
+                                SetStatusLabel((int)status.message, "解答不能です。");
                                 unspecCell.Clear();
                                 return;
                             }
@@ -481,7 +481,7 @@ namespace NumPlace
                 // status bar says that no cell with a unique solution was found.
                 if (specMode == 1)
                 {
-                    SetStatusLabel(1, "唯一解のマスが見つかりません。");
+                    SetStatusLabel((int)status.message, "唯一解のマスが見つかりません。");
                 }
             }
         }

@@ -400,7 +400,7 @@ namespace NumPlace
 
             // The number table is reset after the new bitmap is assigned, so it draws onto the
             // resized canvas.
-            ResetNumberTable(0);
+            ResetNumberTable((int)reset.full);
         }
 
         private void 読込ToolStripMenuItem_Click(object sender, EventArgs e)
@@ -515,7 +515,7 @@ namespace NumPlace
                 toolStripButton[6].Enabled = true;
             }
 
-            SetStatusLabel(1, "");
+            SetStatusLabel((int)status.message, "");
         }
 
         // やり直し
@@ -585,7 +585,7 @@ namespace NumPlace
                 ResetCellColor();
             }
 
-            SetStatusLabel(1, "");
+            SetStatusLabel((int)status.message, "");
             // The search runs in normal entry mode, and placeMode0 keeps that mode for later
             // restoring.
             placeMode = placeMode0 = 1;
@@ -649,16 +649,16 @@ namespace NumPlace
 
                     if (specMode == 1)
                     {
-                        SetStatusLabel(1, "唯一解のマスが見つかりません。");
+                        SetStatusLabel((int)status.message, "唯一解のマスが見つかりません。");
                     }
                     else
                     {
-                        SetStatusLabel(1, "解答可能のマスが見つかりません。");
+                        SetStatusLabel((int)status.message, "解答可能のマスが見つかりません。");
                     }
                 }
                 else
                 {
-                    SetStatusLabel(1, "解答可能(唯一解)のマスが見つかりません。");
+                    SetStatusLabel((int)status.message, "解答可能(唯一解)のマスが見つかりません。");
                 }
 
                 // The highlight is removed on failure too, so no stale cell stays marked.
@@ -668,7 +668,7 @@ namespace NumPlace
 
             SelectTextBox(currentIndex, false);
             SelectTextBox(col + row * gridDimension, true);
-            SetStatusLabel(1, string.Format("(解答可能マス){0}行{1}列", row + 1, col + 1));
+            SetStatusLabel((int)status.message, string.Format("(解答可能マス){0}行{1}列", row + 1, col + 1));
         }
 
         // ヒント
@@ -760,7 +760,7 @@ namespace NumPlace
                 message += value;
             }
 
-            SetStatusLabel(1, message);
+            SetStatusLabel((int)status.message, message);
             textBox[currentIndex].Focus();
         }
 
