@@ -149,7 +149,7 @@ namespace NumPlace
             }
         }
 
-        /* 「入力出題ボタン」をクリックしたときの処理 */
+        /* 「自動出題ボタン」をクリックしたときの処理 */
         private void button0_Click(object sender, EventArgs e)
         {
             if (toolStripComboBox1.SelectedIndex == -1)
@@ -208,7 +208,7 @@ namespace NumPlace
             }
         }
 
-        /* 「出題スタート」ボタンをクリックしたときの処理 */
+        /* 「入力出題ボタン」をクリックしたときの処理 */
         private void button1_Click(object sender, EventArgs e)
         {
             if (button[1].Text.Equals("入力出題(&M)"))

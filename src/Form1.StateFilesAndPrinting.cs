@@ -533,8 +533,8 @@ namespace NumPlace
 				}
 				if (space == 0 || emptyCell == 0 || space > emptyCell)
 				{
-					toolStripButton[7].Enabled = false; // CV
-					toolStripButton[8].Enabled = false; // Paste
+					toolStripButton[7].Enabled = false; // Next solvable cell
+					toolStripButton[8].Enabled = false; // Hint
 					// Redo is turned off when the undo position is at or past the next-to-last
 					// entry.
 					if (cvCount >= cvData.Count - 1)
@@ -610,21 +610,21 @@ namespace NumPlace
 						{
 							if (textBox[currentIndex].BackColor.Equals(highlightColor))
 							{
-								toolStripButton[8].Enabled = true; // Paste
+								toolStripButton[8].Enabled = true; // Hint
 							}
 						}
 						else
 						{
-							toolStripButton[8].Enabled = false; // Paste
+							toolStripButton[8].Enabled = false; // Hint
 						}
 					}
 				}
-				toolStripButton[9].Enabled = false; // Full Screen
+				toolStripButton[9].Enabled = false; // Stop
 				toolStripComboBox1.Enabled = true;
 			}
 			else
 			{
-				// Busy state: only buttons from index 9 up, including the Full Screen button, stay
+				// Busy state: only buttons from index 9 up, including the Stop button, stay
 				// enabled, so a running task can still be stopped.
 				for (int j = 0; j < toolStripButton.Length; j++)
 				{
