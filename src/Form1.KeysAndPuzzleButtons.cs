@@ -169,7 +169,6 @@ namespace NumPlace
                 }
                 else if (intSave == (int)result.cancel) return;
             }
-            placeMode = 0;
             colorMode = 0;
             autoMode = placeMode = placeMode0 = 0;
             messageDlg.Dispose();
